@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Game.Models.Data
+{
+	/// <summary>
+	/// Starts at 1 with no zero member, so default(InGameAdTypes) matches none.
+	/// </summary>
+	public enum InGameAdTypes : byte
+	{
+		AdBlock = 0x01,
+		AdBomb = 0x02,
+		WaC = 0x03
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Handler receives the sender and the name of the property that changed.
+/// </summary>
+public delegate void SROptionsPropertyChanged(object sender, string propertyName);
