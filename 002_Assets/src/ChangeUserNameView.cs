@@ -1,7 +1,6 @@
 using Assets.Scripts.Helpers.Request.Server;
 using Assets.Scripts.Helpers.UI;
 using Assets.Scripts.Social;
-using Assets.Scripts.User.Models.Settings;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

@@ -17,9 +17,3 @@ public enum ClientEnvironments : byte
 	Production = 0x02,
 }
 
-public enum OSNotificationPermission
-{
-	NotDetermined = 0,
-	Denied = 1,
-	Authorized = 2,
-}

@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.Helpers.UI;
-using Assets.Scripts.Helpers.Notification;
 using Assets.Scripts.Helpers.Util;
 using Assets.Scripts.Notification;
 using CodeStage.AntiCheat.ObscuredTypes;

@@ -1,4 +1,3 @@
-using CreaLogManager;
 using System;
 using UnityEngine;
 
@@ -281,7 +280,7 @@ public class AdManager
 		{
 			// The log lookup runs before the null check, so it happens even when nobody is
 			// subscribed.
-			CreaLogManager.CreaLogManager.Instance.Log(LogLevels.DEBUG, "OnInterstitial Start", "AdManager");
+			CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Debug, "OnInterstitial Start", "AdManager");
 			if (OnInterstitialStarted != null)
 			{
 				OnInterstitialStarted();
@@ -290,7 +289,7 @@ public class AdManager
 
 		private void OnInterstitialResultHandler(RewardedResult result)
 		{
-			CreaLogManager.CreaLogManager.Instance.Log(LogLevels.DEBUG, "OnInterstitial Result " + result, "AdManager");
+			CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Debug, "OnInterstitial Result " + result, "AdManager");
 			if (OnInterstitialResult != null)
 			{
 				OnInterstitialResult(result);

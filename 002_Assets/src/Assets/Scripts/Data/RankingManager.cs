@@ -12,7 +12,6 @@ using Boomlagoon.JSON;
 using UnityEngine;
 using Zenject;
 using LitJson;
-using Assets.Plugins.Raldadex.CreaBestHTTP.Helper;
 using Assets.Plugins.Raldadex.CreaBestHTTP.Model;
 using UniRx;
 
@@ -309,15 +308,15 @@ namespace Assets.Scripts.Data
                     {
                         // On first run the timestamp is seeded one day in the past. That forces a
                         // request unless the frequency is at least 1440 minutes.
-                        PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", PelbevelUtils.CurrentTime.AddDays(-1).ToString());
+                        PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.AddDays(-1).ToString());
                     }
 
                     // The timestamp is written with ToString and read back with DateTime.Parse,
                     // both using the current culture. A change of device culture between the write
                     // and the read can make the Parse call throw.
-                    var lastGlobalTime = DateTime.Parse(PlayerPrefs.GetString("GlobalRanking_LastShowTime_{0}", PelbevelUtils.CurrentTime.ToString()));
+                    var lastGlobalTime = DateTime.Parse(PlayerPrefs.GetString("GlobalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString()));
                     // The elapsed time is measured from DateTime.Now, while the stored time comes
-                    // from PelbevelUtils.CurrentTime. The two clocks must agree for the interval to
+                    // from PliqUtils.CurrentTime. The two clocks must agree for the interval to
                     // mean anything.
                     var timeSinceGlobalLastRequested = DateTime.Now.Subtract(lastGlobalTime);
                     minutes = timeSinceGlobalLastRequested.TotalMinutes;
@@ -326,10 +325,10 @@ namespace Assets.Scripts.Data
                 case RankingTypes.GlobalFacebook:
                     if (!PlayerPrefs.HasKey("FacebookRanking_LastShowTime_{0}_{1}"))
                     {
-                        PlayerPrefs.SetString("FacebookRanking_LastShowTime_{0}_{1}", PelbevelUtils.CurrentTime.AddDays(-1).ToString());
+                        PlayerPrefs.SetString("FacebookRanking_LastShowTime_{0}_{1}", PliqUtils.CurrentTime.AddDays(-1).ToString());
                     }
 
-                    var lastFbTime = DateTime.Parse(PlayerPrefs.GetString("FacebookRanking_LastShowTime_{0}_{1}", PelbevelUtils.CurrentTime.ToString()));
+                    var lastFbTime = DateTime.Parse(PlayerPrefs.GetString("FacebookRanking_LastShowTime_{0}_{1}", PliqUtils.CurrentTime.ToString()));
                     var timeSinceFbLastRequested = DateTime.Now.Subtract(lastFbTime);
                     minutes = timeSinceFbLastRequested.TotalMinutes;
                     break;
@@ -534,10 +533,10 @@ namespace Assets.Scripts.Data
             // the first call requests from the server.
             if (!PlayerPrefs.HasKey("LocalRanking_LastShowTime_{0}"))
             {
-                PlayerPrefs.SetString("LocalRanking_LastShowTime_{0}", PelbevelUtils.CurrentTime.AddDays(-1).ToString());
+                PlayerPrefs.SetString("LocalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.AddDays(-1).ToString());
             }
 
-            var lastTime = DateTime.Parse(PlayerPrefs.GetString("LocalRanking_LastShowTime_{0}", PelbevelUtils.CurrentTime.ToString()));
+            var lastTime = DateTime.Parse(PlayerPrefs.GetString("LocalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString()));
             var timeSinceLastRequested = DateTime.Now.Subtract(lastTime);
             var minutes = timeSinceLastRequested.TotalMinutes;
             var frequency = _gameConfigManager.gameConfig.rankingUpdateFrequency;
@@ -706,7 +705,7 @@ namespace Assets.Scripts.Data
             // These key strings, including the braces, are used literally and must match the load
             // and check methods exactly, or the cache is never found.
             PlayerPrefs.SetString("GlobalRanking_{0}", json);
-            PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", PelbevelUtils.CurrentTime.ToString());
+            PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString());
         }
 
         private void SaveFacebookRankingData()
@@ -718,7 +717,7 @@ namespace Assets.Scripts.Data
             string json = JsonMapper.ToJson(_facebookRankingList);
 
             PlayerPrefs.SetString("FacebookRanking", json);
-            PlayerPrefs.SetString("FacebookRanking_LastShowTime_{0}_{1}", PelbevelUtils.CurrentTime.ToString());
+            PlayerPrefs.SetString("FacebookRanking_LastShowTime_{0}_{1}", PliqUtils.CurrentTime.ToString());
         }
 
         private void SaveLocalRankingData()
@@ -728,7 +727,7 @@ namespace Assets.Scripts.Data
             string json = JsonMapper.ToJson(_localRankingList);
 
             PlayerPrefs.SetString("LocalRanking_{0}", json);
-            PlayerPrefs.SetString("LocalRanking_LastShowTime_{0}", PelbevelUtils.CurrentTime.ToString());
+            PlayerPrefs.SetString("LocalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString());
         }
 
         /// <summary>

@@ -48,6 +48,10 @@ namespace Assets.Scripts.Injection
             projectContainer.Bind<ScreenData>().AsSingle();
             projectContainer.Bind<VibrationController>().AsSingle();
 
+            // Scene objects bound into the project container outlive the Common scene.
+            DontDestroyOnLoad(_audioManager.gameObject);
+            DontDestroyOnLoad(_facebookFriendsAvatarController.gameObject);
+            DontDestroyOnLoad(_oneSignalManager.gameObject);
             projectContainer.BindInstance(_audioManager).AsSingle();
             projectContainer.Bind<AudioFadeManager>().AsSingle();
 

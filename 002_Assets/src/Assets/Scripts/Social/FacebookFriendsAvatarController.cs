@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using Assets.Scripts.Helpers.Loader;
 
 using UnityEngine;
 using UnityEngine.Networking;

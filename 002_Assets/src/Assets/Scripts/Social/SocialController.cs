@@ -1,8 +1,6 @@
-using Assets.Scripts.Fake.Helpers;
 using Assets.Scripts.Helpers;
 using Assets.Scripts.Helpers.Util;
 using Assets.Scripts.Social.OpenGraph;
-using CymeRo;
 using Facebook.MiniJSON;
 using Facebook.Unity;
 using System;
@@ -152,7 +150,7 @@ namespace Assets.Scripts.Social
             CurrentFacebookShareType = FacebookShareTypes.ShareAction;
             FireFacebookShareStarted(true, CurrentFacebookShareType);
 
-            CymeRo.CymeRo.Instance.Log(CymeRo.CymeRo.LogLevels.Info, string.Format("ShareAction Sharing Type -> {0}", CurrentFacebookShareType), "SocialController");
+            CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, string.Format("ShareAction Sharing Type -> {0}", CurrentFacebookShareType), "SocialController");
             // Without publish permission, a refused request blocks new prompts for more than three
             // whole days. Example: asked 3 days 20 hours ago gives Days = 3, which is not > 3, so
             // the share is dropped without a completion event.
@@ -166,11 +164,11 @@ namespace Assets.Scripts.Social
                     int dayPassed = DateTime.UtcNow.Subtract(permAskedDate).Days;
                     if (dayPassed > 3)
                     {
-                        CymeRo.CymeRo.Instance.Log(CymeRo.CymeRo.LogLevels.Info, string.Format("ShareAction {0} > Day Passed Since Last Permission Asked. So Ask Once More For > {1}", dayPassed, CurrentFacebookShareType), "SocialController");
+                        CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, string.Format("ShareAction {0} > Day Passed Since Last Permission Asked. So Ask Once More For > {1}", dayPassed, CurrentFacebookShareType), "SocialController");
                     }
                     else
                     {
-                        CymeRo.CymeRo.Instance.Log(CymeRo.CymeRo.LogLevels.Info, string.Format("ShareAction Already Asked -> {0} day ago", dayPassed), "SocialController");
+                        CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, string.Format("ShareAction Already Asked -> {0} day ago", dayPassed), "SocialController");
                         return;
                     }
                 }
@@ -205,7 +203,7 @@ namespace Assets.Scripts.Social
             CurrentFacebookShareType = FacebookShareTypes.ShareOnWall;
             FireFacebookShareStarted(true, CurrentFacebookShareType);
 
-            CymeRo.CymeRo.Instance.Log(CymeRo.CymeRo.LogLevels.Info, string.Format("ShareOnWall Sharing Type > {0}", CurrentFacebookShareType), "SocialController");
+            CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, string.Format("ShareOnWall Sharing Type > {0}", CurrentFacebookShareType), "SocialController");
             _lorlaNia.FeedShare(string.Empty, contentUrl, string.Empty, contentTitle, contentDescription, photoURL, string.Empty, OnActionShared);
         }
 
@@ -291,7 +289,7 @@ namespace Assets.Scripts.Social
             if (!IsLoggedIn || !FacebookUserHasFriendsPermission)
                 return;
 
-            CymeRo.CymeRo.Instance.Log(CymeRo.CymeRo.LogLevels.Info, "Facebook Get Friends..", "SocialController");
+            CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, "Facebook Get Friends..", "SocialController");
 
             _lorlaNia.GetFriendsWhoPlayGame(SocialController_GetFriendsPlayingGame);
         }
@@ -307,7 +305,7 @@ namespace Assets.Scripts.Social
         private void SocialController_GetFriendsPlayingGame(bool isSuccessful, IGraphResult result)
         {
             // Assumes result is never null, since Error is read before any check.
-            CymeRo.CymeRo.Instance.Log(CymeRo.CymeRo.LogLevels.Info, "Get Facebook Friends is success => " + isSuccessful + " error => " + result.Error, "SocialController");
+            CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, "Get Facebook Friends is success => " + isSuccessful + " error => " + result.Error, "SocialController");
             if (!string.IsNullOrEmpty(result.Error) || !isSuccessful)
                 return;
 
@@ -420,7 +418,7 @@ namespace Assets.Scripts.Social
         public void LoginWithFacebook(Action<bool> actionToInvoke = null)
         {
             OnFacebookLoginStart.SafeInvoke();
-            CymeRo.CymeRo.Instance.Log(CymeRo.CymeRo.LogLevels.Info, "LoginWithFacebook", "SocialController");
+            CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, "LoginWithFacebook", "SocialController");
             // A local function is used so the same delegate can be removed after it runs;
             // concurrent calls each add their own handler.
             _lorlaNia.LoggedInCompleted += LoginHandler;
@@ -445,12 +443,12 @@ namespace Assets.Scripts.Social
 
                 if (isSuccess)
                 {
-                    CymeRo.CymeRo.Instance.Log(CymeRo.CymeRo.LogLevels.Info, "Facebook Login completed.", "SocialController");
+                    CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, "Facebook Login completed.", "SocialController");
                     OnFacebookEventSuccess.SafeInvoke();
                 }
                 else
                 {
-                    CymeRo.CymeRo.Instance.Log(CymeRo.CymeRo.LogLevels.Info, "Facebook Login error.", "SocialController");
+                    CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, "Facebook Login error.", "SocialController");
                     OnFacebookLoginFailed.SafeInvoke();
                 }
 

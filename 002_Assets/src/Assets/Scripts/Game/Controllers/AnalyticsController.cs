@@ -5,11 +5,9 @@ using Assets.Scripts.Ads;
 using Assets.Scripts.Game.Models.Data;
 using Assets.Scripts.Game.Views.UI.MainMenu;
 using Assets.Scripts.Helpers.Audio;
-using Assets.Scripts.Helpers.Network;
 using Assets.Scripts.Helpers.Request.Server;
 using Assets.Scripts.Helpers.Util;
 using Assets.Scripts.Notification;
-using Assets.Scripts.Purchaser;
 using Assets.Scripts.Social;
 using Raldadex.Analytics;
 using UniRx;
@@ -339,7 +337,7 @@ namespace Assets.Scripts.Game.Controllers
         private void OnScreenChange(ScreenType screenType)
         {
             // The Default and Settings screens produce no screen event.
-            if(screenType == ScreenType.Default || screenType == ScreenType.Settings)
+            if(screenType == ScreenType.None || screenType == ScreenType.Settings)
             {
                 return;
             }

@@ -4,7 +4,6 @@ using Assets.Scripts.Game.Models.Blocks;
 using Assets.Scripts.Game.Models.Blocks.BlockModels;
 using Assets.Scripts.Game.Models.Bombs;
 using Assets.Scripts.Game.Models.Data;
-using Assets.Scripts.Game.Models.IAP;
 using Assets.Scripts.Game.Models.Levels;
 using Assets.Scripts.Game.Models.Liquids;
 using Assets.Scripts.Game.Views.Levels;

@@ -51,7 +51,7 @@ namespace Assets.Scripts.Game.Controllers
                 return;
             }
 
-            var touches = PelbevelUtils.GetTouches();
+            var touches = PliqUtils.GetTouches();
 
             // The plane is z = 0 with its normal toward the camera, and touches are projected onto
             // it. Points are then converted into grid-local space.
@@ -137,8 +137,8 @@ namespace Assets.Scripts.Game.Controllers
                     case LevelInteractionResult.Erase:
                         interact = interact && _levelManager.Grid[index].Enabled;
                         break;
-                    case LevelInteractionResult.Fill:
-                    case LevelInteractionResult.FillSuccessful:
+                    case LevelInteractionResult.Draw:
+                    case LevelInteractionResult.Drop:
                         interact = interact && !_levelManager.Grid[index].Enabled;
                         break;
                 }

@@ -2,7 +2,6 @@ using Assets.Scripts.Data;
 using Assets.Scripts.Game.Models.Data;
 using Assets.Scripts.Game.Views.UI.Loading;
 using Assets.Scripts.Game.Views.UI.MainMenu;
-using Assets.Scripts.Helpers.Handlers;
 using Assets.Scripts.Helpers.Request;
 using Assets.Scripts.Helpers.Request.Server;
 using Assets.Scripts.Helpers.UI;
@@ -15,7 +14,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Zenject;
-using Assets.Scripts.Game.Views.UI.Levels;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 namespace Assets.Scripts.Game.Controllers
@@ -308,7 +306,7 @@ namespace Assets.Scripts.Game.Controllers
 
             string key = "FacebookRanking_LastShowTime_{0}_{1}";
             // The last show time is stored as one day before now.
-            PlayerPrefs.SetString(key, PelbevelUtils.CurrentTime.AddDays(-1).ToString());
+            PlayerPrefs.SetString(key, PliqUtils.CurrentTime.AddDays(-1).ToString());
 
             _socialController.GetFriends();
         }

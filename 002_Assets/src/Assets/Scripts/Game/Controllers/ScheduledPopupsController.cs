@@ -4,7 +4,6 @@ using Assets.Scripts.Helpers;
 using Assets.Scripts.Helpers.Request.Server;
 using Assets.Scripts.Helpers.UI;
 using Assets.Scripts.Notification;
-using Assets.Scripts.Roguelike.UI;
 using Assets.Scripts.Social;
 using CodeStage.AntiCheat.ObscuredTypes;
 using I2.Loc;

@@ -67,7 +67,7 @@ namespace Assets.Scripts.Game.Models.Ads
 
         private void OnInterstitialStarted()
         {
-            _adData.LastWatchedAdTimes[InGameAdTypes.AdCell] = DateTime.Now;
+            _adData.LastWatchedAdTimes[InGameAdTypes.AdBlock] = DateTime.Now;
             _audioManager.MasterVolume.Value = 0;
 
             // After the ad starts only its result resumes play.
@@ -76,7 +76,7 @@ namespace Assets.Scripts.Game.Models.Ads
 
         private void OnInterstitialResult(RewardedResult result)
         {
-            _adData.LastWatchedAdTimes[InGameAdTypes.AdCell] = DateTime.Now;
+            _adData.LastWatchedAdTimes[InGameAdTypes.AdBlock] = DateTime.Now;
 
             _audioManager.MasterVolume.Value = 1;
             _audioManager.RefreshVolume();

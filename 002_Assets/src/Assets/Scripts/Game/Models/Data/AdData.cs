@@ -34,27 +34,27 @@ namespace Assets.Scripts.Game.Models.Data
 			{
 				if (!LastWatchedAdTimes.ContainsKey(InGameAdTypes.AdBlock))
 				{
-					LastWatchedAdTimes.Add(InGameAdTypes.AdBlock, PelbevelUtils.CurrentTime);
+					LastWatchedAdTimes.Add(InGameAdTypes.AdBlock, PliqUtils.CurrentTime);
 				}
 				else
 				{
-					LastWatchedAdTimes[InGameAdTypes.AdBlock] = PelbevelUtils.CurrentTime;
+					LastWatchedAdTimes[InGameAdTypes.AdBlock] = PliqUtils.CurrentTime;
 				}
 				if (!LastWatchedAdTimes.ContainsKey(InGameAdTypes.AdBomb))
 				{
-					LastWatchedAdTimes.Add(InGameAdTypes.AdBomb, PelbevelUtils.CurrentTime);
+					LastWatchedAdTimes.Add(InGameAdTypes.AdBomb, PliqUtils.CurrentTime);
 				}
 				else
 				{
-					LastWatchedAdTimes[InGameAdTypes.AdBomb] = PelbevelUtils.CurrentTime;
+					LastWatchedAdTimes[InGameAdTypes.AdBomb] = PliqUtils.CurrentTime;
 				}
 				if (!LastWatchedAdTimes.ContainsKey(InGameAdTypes.Leaderboard))
 				{
-					LastWatchedAdTimes.Add(InGameAdTypes.Leaderboard, PelbevelUtils.CurrentTime);
+					LastWatchedAdTimes.Add(InGameAdTypes.Leaderboard, PliqUtils.CurrentTime);
 				}
 				else
 				{
-					LastWatchedAdTimes[InGameAdTypes.Leaderboard] = PelbevelUtils.CurrentTime;
+					LastWatchedAdTimes[InGameAdTypes.Leaderboard] = PliqUtils.CurrentTime;
 				}
 				Debug.Log("[AdData] Reseting Ad timers!");
 			};
@@ -68,7 +68,7 @@ namespace Assets.Scripts.Game.Models.Data
 			var inGameAdValues = (InGameAdTypes[])Enum.GetValues(typeof(InGameAdTypes));
 			foreach (var inGameAdType in inGameAdValues)
 			{
-				LastWatchedAdTimes.Add(inGameAdType, PelbevelUtils.CurrentTime);
+				LastWatchedAdTimes.Add(inGameAdType, PliqUtils.CurrentTime);
 			}
 		}
 		
@@ -79,7 +79,7 @@ namespace Assets.Scripts.Game.Models.Data
 			{
 				if (LastWatchedAdTimes.ContainsKey(inGameAdType))
 				{
-					LastWatchedAdTimes[inGameAdType] = PelbevelUtils.CurrentTime;
+					LastWatchedAdTimes[inGameAdType] = PliqUtils.CurrentTime;
 				}
 			}
 		}
@@ -89,7 +89,7 @@ namespace Assets.Scripts.Game.Models.Data
 			if (!LastWatchedAdTimes.ContainsKey(inGameAdType))
 			{
 				// An unknown type reports one hour ago.
-				return PelbevelUtils.CurrentTime.AddHours(-1);
+				return PliqUtils.CurrentTime.AddHours(-1);
 			}
 			return LastWatchedAdTimes[inGameAdType];
 		}
@@ -102,7 +102,7 @@ namespace Assets.Scripts.Game.Models.Data
 				return;
 			}
 			
-			LastWatchedAdTimes[inGameAdType] = PelbevelUtils.CurrentTime;
+			LastWatchedAdTimes[inGameAdType] = PliqUtils.CurrentTime;
 		}
 
 		public bool CheckAdShowRequirements(InGameAdTypes inGameAdType)
@@ -110,7 +110,7 @@ namespace Assets.Scripts.Game.Models.Data
 			// An unknown type is added with now and is allowed once at once.
 			if (!LastWatchedAdTimes.ContainsKey(inGameAdType))
 			{
-				LastWatchedAdTimes.Add(inGameAdType, PelbevelUtils.CurrentTime);
+				LastWatchedAdTimes.Add(inGameAdType, PliqUtils.CurrentTime);
 				return true;
 			}
 
@@ -130,15 +130,15 @@ namespace Assets.Scripts.Game.Models.Data
 					case InGameAdTypes.AdBlock:
 					// Needs more than AdShowFrequency seconds since last watch and an interstitial
 					// loaded.
-					adCheck = PelbevelUtils.CurrentTime.Subtract(lastWatchedAdTime).TotalSeconds > GameRules.AdShowFrequency && _adManager.IsInterstitialReady();
+					adCheck = PliqUtils.CurrentTime.Subtract(lastWatchedAdTime).TotalSeconds > GameRules.AdShowFrequency && _adManager.IsInterstitialReady();
 					break;
 				case InGameAdTypes.AdBomb:
-					adCheck = PelbevelUtils.CurrentTime.Subtract(lastWatchedAdTime).TotalSeconds >  GameRules.AdBombFrequency && _adManager.IsInterstitialReady();
+					adCheck = PliqUtils.CurrentTime.Subtract(lastWatchedAdTime).TotalSeconds >  GameRules.AdBombFrequency && _adManager.IsInterstitialReady();
 					break;
 			}
 
             CreaLogManager.Instance.Log(CreaLogManager.LogLevels.developer, $"CheckAdShowRequirements status: {adCheck.ToString()} Type {inGameAdType.ToString()} Status {adCheck.ToString()}");
-            CreaLogManager.Instance.Log(CreaLogManager.LogLevels.developer, "CheckAdShowRequirements time: " + PelbevelUtils.CurrentTime.Subtract(lastWatchedAdTime).TotalSeconds + " : HasInterstitial => " + _adManager.IsInterstitialReady().ToString());
+            CreaLogManager.Instance.Log(CreaLogManager.LogLevels.developer, "CheckAdShowRequirements time: " + PliqUtils.CurrentTime.Subtract(lastWatchedAdTime).TotalSeconds + " : HasInterstitial => " + _adManager.IsInterstitialReady().ToString());
             
 			return adCheck;
 		}

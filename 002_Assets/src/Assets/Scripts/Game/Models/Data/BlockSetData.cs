@@ -18,7 +18,7 @@ namespace Assets.Scripts.Game.Models.Data
 		// manually flattened 2d array
 		public BlockInfo[] BlockInfos;
 
-		public void InitializeAll(Vector2Int dimensions, bool initialState)
+		public void InitializeAll(Vector2Int dimensions, bool initialState = false)
 		{
 			Dimensions = dimensions;
 			BlockInfos = new BlockInfo[dimensions.x * dimensions.y];

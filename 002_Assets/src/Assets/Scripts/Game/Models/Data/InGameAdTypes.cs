@@ -7,6 +7,9 @@ namespace Assets.Scripts.Game.Models.Data
 	{
 		AdBlock = 0x01,
 		AdBomb = 0x02,
-		WaC = 0x03
+		WaC = 0x03,
+		Leaderboard = 0x04,
+		BlockBomb = 0x05,
+		InterstitialAd = 0x06
 	}
 }

@@ -1,5 +1,6 @@
 using Assets.Scripts.Game.Models.Bombs;
 using Assets.Scripts.Game.Models.Data;
+using Assets.Scripts.Game.Models.Levels.Types;
 using System.Collections;
 using UnityEngine;
 using Zenject;

@@ -171,7 +171,7 @@ namespace Assets.Scripts.Game.Models.Levels
 				{
 					if (Grid[x, y]) continue;
 					var block = BlockFactory.Create();
-					block.transform.localPosition = Grid.GetIndexLocation(new Vector2Int(x, y), ignoreSmoothing: false);
+					block.transform.localPosition = Grid.GetIndexLocation(new Vector2Int(x, y));
 					Grid[x, y] = block;
 					block.Enabled = false;
 				}
@@ -255,7 +255,7 @@ namespace Assets.Scripts.Game.Models.Levels
 			foreach (var block in Faller.Blocks)
 			{
 				var loc = block.Block.transform.localPosition;
-				var indexLoc = Grid.GetIndexLocation(block.Coordinate, ignoreSmoothing: false);
+				var indexLoc = Grid.GetIndexLocation(block.Coordinate);
 				loc.x = indexLoc.x;
 				// Blocks ease from one cell above down to their cell; Min keeps a block from ever
 				// moving back up between steps.
@@ -384,7 +384,7 @@ namespace Assets.Scripts.Game.Models.Levels
 				{
 					obj.Type = BlockType.Basis;
 					obj.Enabled = !obj.Enabled;
-					obj.transform.localPosition = Grid.GetIndexLocation(loc, ignoreSmoothing: false);
+					obj.transform.localPosition = Grid.GetIndexLocation(loc);
 
 					FireBlockToggleAttemptedEvent(obj, true);
 					return obj.Enabled ? LevelInteractionResult.Draw : LevelInteractionResult.Erase;

@@ -58,8 +58,8 @@ namespace Assets.Scripts.Game.Views.Levels
                 if (success)
                 {
                     _audioManager.Play(block.Enabled
-                        ? AudioClipType.BlockAdd1 + UnityEngine.Random.Range(0, 5)
-                        : AudioClipType.BlockRemove, 1f);
+                        ? AudioClipType.BlockAppear1 + UnityEngine.Random.Range(0, 5)
+                        : AudioClipType.BlockDisappear, 1f);
                 }
             };
             LevelManager.OnRowsCleared += clearInfo =>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Helpers.Utility;
 using UnityEngine;
 using UnityEngine.Networking;
-using CreaLogManager.Classes;
 using Assets.Scripts.Helpers.Request.Common;
 using Assets.Extensions;
 using BestHTTP;

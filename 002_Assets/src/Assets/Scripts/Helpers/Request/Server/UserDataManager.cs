@@ -7,7 +7,6 @@ namespace Assets.Scripts.Helpers.Request.Server
   using BestHTTP;
   using Boomlagoon.JSON;
   using CodeStage.AntiCheat.ObscuredTypes;
-  using DtoPurchasing;
   using Game.Models.Data;
   using JetBrains.Annotations;
   using LitJson;
@@ -16,8 +15,6 @@ namespace Assets.Scripts.Helpers.Request.Server
   using Scripts.Data;
   using Scripts.Dto;
   using Scripts.Game.Controllers;
-  using Scripts.Helpers.Services;
-  using Scripts.Helpers.Services.ResourcesService;
   using Scripts.Helpers.Util;
   using Scripts.Helpers.Utility;
   using Scripts.Social;
@@ -417,9 +414,9 @@ namespace Assets.Scripts.Helpers.Request.Server
       string deviceId = PliqUtils.GetDeviceUniqueID();
       UserRequestHelper.LoginUser(
         userId: userId,
-        deviceId: deviceId,
-        forceToGetUserData: forceToGetUserData,
-        callback: OnLoginUserRequestFinished);
+        deviceUniqueId: deviceId,
+        forceToGet: forceToGetUserData,
+        actionToInvoke: OnLoginUserRequestFinished);
     }
 
     private void OnLoginUserRequestFinished(HTTPRequest originalRequest, HTTPResponse response)

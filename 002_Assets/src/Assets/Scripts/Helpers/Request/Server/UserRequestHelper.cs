@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using CreaLogManager.Classes;
 using Assets.Scripts.Helpers.Utility;
 using LitJson;
 using BestHTTP;

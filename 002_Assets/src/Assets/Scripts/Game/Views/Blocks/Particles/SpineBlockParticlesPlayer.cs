@@ -47,7 +47,7 @@ namespace Assets.Scripts.Game.Views.Blocks.Particles
             // Stationary particles always reset the z rotation to zero.
             Rotate(0);
 
-            var anim = PelbevelUtils.RandomElement(StationaryAnimations);
+            var anim = PliqUtils.RandomElement(StationaryAnimations);
             _skeletonAnimation.AnimationState.SetAnimation(0, anim, false).Complete +=
                 entry =>
                 {
@@ -75,7 +75,7 @@ namespace Assets.Scripts.Game.Views.Blocks.Particles
             gameObject.SetActive(true);
             Rotate(rotation);
 
-            var anim = PelbevelUtils.RandomElement(DirectionalAnimations);
+            var anim = PliqUtils.RandomElement(DirectionalAnimations);
             _skeletonAnimation.AnimationState.SetAnimation(0, anim, false).Complete +=
                 entry =>
                 {

@@ -72,7 +72,7 @@ namespace Assets.Scripts.Game.Views.UI.GameUI
             _adManager.adProfile = AdProfile.UnityAds;
             // Requests the banner at startup. The result arrives through OnBannerStart or
             // OnBannerFailedToLoad, which decide the layout.
-            _adManager.ShowSelroraBanner(0, 120);
+            _adManager.ShowBruceBanner(0, 120);
         }
 
         private void OnBannerLoaded()

@@ -219,7 +219,7 @@ namespace Assets.Scripts.Game.Views.UI.GameUI
                 }
                 // The callback ignores the type; the sorted list passed here becomes the new
                 // cached list.
-                LeaderboardContentCallback(_socialController.IsLoggedIn ? RankingTypes.Facebook : RankingTypes.Local, true, list);
+                LeaderboardContentCallback(_socialController.IsLoggedIn ? RankingTypes.GlobalFacebook : RankingTypes.Local, true, list);
             }
         }
     }

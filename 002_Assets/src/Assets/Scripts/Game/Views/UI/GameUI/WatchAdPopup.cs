@@ -172,7 +172,7 @@ namespace Assets.Scripts.Game.Views.UI.GameUI
         {
             // Without a connection the popup closes and the caller can check this flag to show its
             // own notice.
-            _shouldOpenNoInternetPopup = !PelbevelUtils.HasInternetConnection();
+            _shouldOpenNoInternetPopup = !PliqUtils.HasInternetConnection();
             
             if (_shouldOpenNoInternetPopup)
             {

@@ -1,5 +1,4 @@
 using Assets.Scripts.Game.Models.Data;
-using Assets.Scripts.Helpers.Request.Player;
 using Assets.Scripts.Helpers.Request.Server;
 using Assets.Scripts.Helpers.UI;
 using Assets.Scripts.Notification;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Game.Models.Configs;
 using Assets.Scripts.Game.Models.Data;
 using System.Text;
 using TMPro;

@@ -6,11 +6,17 @@ using UnityEngine;
 /// Log manager class that provide logging in various log levels.
 /// Implements singleton pattern.
 /// </summary>
-public class CymeRo : MonoBehaviour
+public class CreaLogManager : MonoBehaviour
 {
     public enum LogLevels
     {
+        developer = 1,
+        Debug = 5,
         Log = 10,
+        Info = 11,
+        Notify = 12,
+        Notification = 13,
+        Success = 14,
         Warning = 20,
         Error = 30,
         Exception = 40,
@@ -18,7 +24,7 @@ public class CymeRo : MonoBehaviour
     }
 
     // Instance for singleton pattern
-    private static CymeRo _instance;
+    private static CreaLogManager _instance;
     /// <summary>
     /// Starts at 0, below Log (10), so every level is printed until SetLogLevel is called.
     /// </summary>
@@ -27,7 +33,7 @@ public class CymeRo : MonoBehaviour
     public static bool IsDebugMode = false;
 
 
-    public static CymeRo Instance
+    public static CreaLogManager Instance
     {
         get
         {
@@ -36,8 +42,8 @@ public class CymeRo : MonoBehaviour
             {
                 // Created on first access when none exists in the scene; DontDestroyOnLoad keeps
                 // it across scene loads.
-                GameObject obj = new GameObject("_CymeRo");
-                _instance = obj.AddComponent<CymeRo>();
+                GameObject obj = new GameObject("_CreaLogManager");
+                _instance = obj.AddComponent<CreaLogManager>();
                 DontDestroyOnLoad(obj);
             }
 
@@ -93,6 +99,12 @@ public class CymeRo : MonoBehaviour
         // None has no case, so a message passed with None writes nothing.
         switch (logLevel)
         {
+            case LogLevels.developer:
+            case LogLevels.Debug:
+            case LogLevels.Info:
+            case LogLevels.Notify:
+            case LogLevels.Notification:
+            case LogLevels.Success:
             case LogLevels.Log:
                 Debug.Log(logBuilder.ToString());
                 break;

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Helpers.UI
+{
+    public class GenericPopup : Popup
+    {
+        public class ButtonData
+        {
+        }
+    }
+}

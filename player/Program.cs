@@ -1,0 +1,67 @@
+// The player: starts the game server stand-in on 127.0.0.1 (unless GAME_SERVER_URL names one),
+// loads build scene 0 and reads commands from standard input, one a line.
+using System;
+using System.Globalization;
+using System.Linq;
+
+namespace Player
+{
+    public static class Program
+    {
+        private const string Help = "commands: tap X Y | drag X1 Y1 X2 Y2 | click NAME | type NAME TEXT | wait SECONDS | screen | quit";
+
+        public static int Main(string[] args)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+            GameServer.Server server = null;
+            if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
+            {
+                server = new GameServer.Server { Log = line => Console.WriteLine("[server] " + line) }.Start(0);
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + server.Port);
+            }
+
+            var session = new Session { Output = Console.WriteLine };
+            session.Boot();
+            Console.WriteLine(Help);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (line.Trim() == "quit") break;
+                var answer = Execute(session, line.Trim());
+                if (answer != null) Console.WriteLine(answer);
+            }
+            server?.Dispose();
+            return 0;
+        }
+
+        public static string Execute(Session session, string line)
+        {
+            var parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) return null;
+            int[] Numbers(int count) =>
+                parts.Length == count + 1 && parts.Skip(1).All(p => int.TryParse(p, out _)) ? parts.Skip(1).Select(int.Parse).ToArray() : null;
+            switch (parts[0])
+            {
+                case "tap":
+                    var tap = Numbers(2);
+                    return tap == null ? "usage: tap X Y" : session.Tap(tap[0], tap[1]);
+                case "drag":
+                    var drag = Numbers(4);
+                    return drag == null ? "usage: drag X1 Y1 X2 Y2" : session.Drag(drag[0], drag[1], drag[2], drag[3]);
+                case "click":
+                    return parts.Length == 2 ? session.Click(parts[1]) : "usage: click NAME";
+                case "type":
+                    return parts.Length >= 3 ? session.Type(parts[1], line.Substring(line.IndexOf(parts[1], 5) + parts[1].Length + 1)) : "usage: type NAME TEXT";
+                case "wait":
+                    if (parts.Length != 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) || seconds < 0)
+                        return "usage: wait SECONDS";
+                    session.Wait(seconds);
+                    return null;
+                case "screen":
+                    return ScreenView.Render();
+                default:
+                    return "unknown command: " + parts[0] + "\n" + Help;
+            }
+        }
+    }
+}

@@ -1,0 +1,143 @@
+// Stand-in for UnityEngine.Advertisements 3.x (ad service): ready after Initialize, Show completes at once
+// (Finished), banners load and show at once; every show is recorded in Advertisement.Shows as "placement: result".
+// Test-only: Advertisement.TestNotReady makes every placement not ready (Show then fails, banners fail to load).
+// State is dropped when the engine is reset (EngineLoop.Reset).
+using System.Collections.Generic;
+
+namespace UnityEngine.Advertisements
+{
+    public enum ShowResult
+    {
+        Failed,
+        Skipped,
+        Finished
+    }
+
+    public class ShowOptions
+    {
+        public System.Action<ShowResult> resultCallback { get; set; }
+    }
+
+    public enum BannerPosition
+    {
+        TOP_LEFT,
+        TOP_CENTER,
+        TOP_RIGHT,
+        BOTTOM_LEFT,
+        BOTTOM_CENTER,
+        BOTTOM_RIGHT,
+        CENTER
+    }
+
+    public class BannerLoadOptions
+    {
+        public delegate void LoadCallback();
+        public delegate void ErrorCallback(string message);
+
+        public LoadCallback loadCallback { get; set; }
+        public ErrorCallback errorCallback { get; set; }
+    }
+
+    public class BannerOptions
+    {
+        public delegate void BannerCallback();
+
+        public BannerCallback showCallback { get; set; }
+        public BannerCallback hideCallback { get; set; }
+    }
+
+    public static class Advertisement
+    {
+        private static GameObject _session;
+        private static bool _initialized;
+        private static bool _testNotReady;
+
+        public static readonly List<string> Shows = new List<string>();
+
+        public static bool TestNotReady
+        {
+            get { Sync(); return _testNotReady; }
+            set { Sync(); _testNotReady = value; }
+        }
+
+        public static bool isSupported => true;
+        public static bool isInitialized { get { Sync(); return _initialized; } }
+        public static bool isShowing => false;
+
+        public static void Initialize(string gameId, bool testMode)
+        {
+            Sync();
+            _initialized = true;
+        }
+
+        public static bool IsReady() => IsReady(null);
+
+        public static bool IsReady(string placementId) => isInitialized && !_testNotReady;
+
+        public static void Show(string placementId, ShowOptions showOptions)
+        {
+            var result = IsReady(placementId) ? ShowResult.Finished : ShowResult.Failed;
+            Shows.Add(placementId + ": " + result);
+            showOptions?.resultCallback?.Invoke(result);
+        }
+
+        public static class Banner
+        {
+            private static bool _loaded;
+            private static BannerOptions _shown;
+
+            public static bool isLoaded { get { Sync(); return _loaded; } }
+            public static BannerPosition position { get; private set; } = BannerPosition.BOTTOM_CENTER;
+
+            public static void SetPosition(BannerPosition bannerPosition) => position = bannerPosition;
+
+            public static void Load(string placementId, BannerLoadOptions options)
+            {
+                if (!IsReady(placementId))
+                {
+                    options?.errorCallback?.Invoke("Banner placement " + placementId + " is not ready");
+                    return;
+                }
+                _loaded = true;
+                options?.loadCallback?.Invoke();
+            }
+
+            public static void Show(string placementId, BannerOptions options)
+            {
+                if (!isLoaded) return;
+                Shows.Add(placementId + ": banner shown");
+                _shown = options;
+                options?.showCallback?.Invoke();
+            }
+
+            public static void Hide(bool destroy = false)
+            {
+                var shown = _shown;
+                _shown = null;
+                if (destroy) _loaded = false;
+                shown?.hideCallback?.Invoke();
+            }
+
+            internal static void Reset()
+            {
+                _loaded = false;
+                _shown = null;
+                position = BannerPosition.BOTTOM_CENTER;
+            }
+        }
+
+        private static void Sync()
+        {
+            if (_session != null) return;
+            if (!ReferenceEquals(_session, null))
+            {
+                _initialized = false;
+                _testNotReady = false;
+                Shows.Clear();
+                Banner.Reset();
+            }
+            _session = new GameObject("[UnityAds]");
+            Object.DontDestroyOnLoad(_session);
+        }
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for UnityEngine.Application: an Android phone build; OpenURL only records the address.
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13,
+        LinuxEditor = 16
+    }
+
+    public enum NetworkReachability
+    {
+        NotReachable,
+        ReachableViaCarrierDataNetwork,
+        ReachableViaLocalAreaNetwork
+    }
+
+    public static class Application
+    {
+        // Every address passed to OpenURL, in order, so a run can print them.
+        public static readonly List<string> OpenedUrls = new List<string>();
+
+        public static int targetFrameRate { get; set; } = -1;
+        public static string version { get; set; } = "1.0.0";
+        public static string identifier { get; set; } = "com.raldadex.pliq";
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static bool isEditor => false;
+        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
+        public static NetworkReachability internetReachability { get; private set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static bool QuitRequested { get; private set; }
+
+        public static string persistentDataPath
+        {
+            get
+            {
+                if (_persistentDataPath == null)
+                {
+                    _persistentDataPath = Path.Combine(Path.GetTempPath(), "UnityPersistentData");
+                    Directory.CreateDirectory(_persistentDataPath);
+                }
+                return _persistentDataPath;
+            }
+            set => _persistentDataPath = value;
+        }
+
+        private static string _persistentDataPath;
+
+        public static void OpenURL(string url)
+        {
+            OpenedUrls.Add(url);
+        }
+
+        public static void Quit()
+        {
+            QuitRequested = true;
+        }
+
+        // Stand-in only: the player or a test switches the network on or off.
+        public static void SetInternetReachability(NetworkReachability reachability)
+        {
+            internetReachability = reachability;
+        }
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for the obsolete UnityEngine.WWW: a GET answered at once through LocalHttp (only this machine is reachable).
+using UnityEngine.Networking;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, System.IDisposable
+    {
+        public WWW(string url)
+        {
+            this.url = url;
+            LocalHttp.Get(url, out _, out var body, out var err);
+            bytes = body ?? new byte[0];
+            error = err;
+        }
+
+        public string url { get; }
+        public byte[] bytes { get; }
+        public string error { get; }
+        public bool isDone => true;
+        public string text => System.Text.Encoding.UTF8.GetString(bytes);
+        public Texture2D texture => error == null ? LocalHttp.DecodeImage(bytes) : null;
+
+        public override bool keepWaiting => false;
+
+        // Form encoding as Unity's: spaces become '+', other reserved characters %xx (lower case).
+        public static string EscapeURL(string s) => System.Web.HttpUtility.UrlEncode(s);
+
+        public void Dispose() { }
+    }
+}

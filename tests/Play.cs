@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Player;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Starts the game as the player does, on a fresh engine, a fresh device and fresh preferences,
+    /// against one game server stand-in on a free loopback port.
+    /// </summary>
+    public static class Play
+    {
+        private static GameServer.Server _server;
+
+        public static GameServer.Server Server
+        {
+            get
+            {
+                if (_server == null)
+                {
+                    _server = new GameServer.Server().Start(0);
+                    Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + _server.Port);
+                }
+                return _server;
+            }
+        }
+
+        /// <summary>A new device with nothing stored; setup may store preferences before the start.</summary>
+        public static void NewDevice(Action setup = null)
+        {
+            _ = Server;
+            EngineLoop.Reset();
+            PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
+            SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString("N");
+            Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+            setup?.Invoke();
+        }
+
+        /// <summary>Boots the player and runs until the given scene is up and its loading has ended.</summary>
+        public static Session Start(string scene, Action setup = null, float maxSeconds = 30f)
+        {
+            NewDevice(setup);
+            var session = new Session();
+            session.Boot();
+            Assert.True(session.RunUntil(() => session.ActiveScene == scene, maxSeconds), "never reached " + scene + ", at " + session.ActiveScene);
+            session.Wait(1f);
+            return session;
+        }
+
+        /// <summary>A returning player past the basic tutorial.</summary>
+        public static Session StartAtMainMenu(Action setup = null) =>
+            Start("MainMenu", () => { ObscuredPrefs.SetBool("BasicTutorialCompleted", true); setup?.Invoke(); });
+    }
+}
