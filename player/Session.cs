@@ -102,9 +102,11 @@ namespace Player
             Touch(start.Value, TouchPhase.Began);
             for (var i = 1; i <= steps; i++)
                 Touch(Vector3.Lerp(start.Value, end.Value, (float)i / steps), TouchPhase.Moved);
-            Touch(end.Value, TouchPhase.Stationary);
-            Touch(end.Value, TouchPhase.Ended);
-            Input.SetMouse(end.Value, false);
+            // A finger rests a hair past where it stops; the game samples a point as the next move starts from it.
+            var rest = end.Value + new Vector3(1f, 1f, 0f);
+            if (steps > 0) Touch(rest, TouchPhase.Moved);
+            Touch(rest, TouchPhase.Ended);
+            Input.SetMouse(rest, false);
             Input.SetTouches();
             Frames(1);
             return null;

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Assets.Scripts.Game.Models.Levels;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Player;
 using UnityEngine;
@@ -52,8 +54,40 @@ namespace Tests
             return session;
         }
 
-        /// <summary>A returning player past the basic tutorial.</summary>
+        /// <summary>A returning player past both tutorials who has accepted the user agreement.</summary>
         public static Session StartAtMainMenu(Action setup = null) =>
-            Start("MainMenu", () => { ObscuredPrefs.SetBool("BasicTutorialCompleted", true); setup?.Invoke(); });
+            Start("MainMenu", () =>
+            {
+                ObscuredPrefs.SetBool("BasicTutorialCompleted", true);
+                ObscuredPrefs.SetBool("BlockedBlockTutorialCompleted", true);
+                ObscuredPrefs.SetInt("UserAgreementAccepted", 1);
+                setup?.Invoke();
+            });
+
+        /// <summary>Play from the main menu, up to the first falling piece.</summary>
+        public static Session StartGame(Action setup = null)
+        {
+            var session = StartAtMainMenu(setup);
+            Assert.Null(session.Click("PlayButton"));
+            Assert.True(session.RunUntil(() => session.ActiveScene == "Game", 10f));
+            Assert.True(session.RunUntil(() => Level != null && Level.Faller != null && Level.Faller.Blocks.Count > 0, 5f));
+            return session;
+        }
+
+        public static LevelManager Level => UnityEngine.Object.FindObjectOfType<LevelManager>();
+
+        public static T Resolve<T>() => Zenject.ProjectContext.Instance.Container.Resolve<T>();
+
+        /// <summary>Taps, as a finger would, every empty cell below the faller that its landing leaves open, so its rows fill.</summary>
+        public static void FillUnderFaller(Session session)
+        {
+            var faller = Level.Faller.Blocks.Select(b => b.Coordinate).ToList();
+            for (var x = 0; x < Level.Grid.Dimensions.x; x++)
+            {
+                var height = faller.Count(c => c.x == x);
+                for (var y = 0; y < 3 - height; y++)
+                    if (!Level.Grid[x, y].Enabled) Assert.Null(session.Tap(x, y));
+            }
+        }
     }
 }

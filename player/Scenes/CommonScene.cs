@@ -1,7 +1,6 @@
 // Build scene 1: the app-wide services (audio, push, avatars, badges) and the loader that goes on
 // to the first tutorial or the main menu.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Game.Controllers;
 using Assets.Scripts.Helpers.Audio;

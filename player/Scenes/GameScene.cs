@@ -1,6 +1,5 @@
 // Build scene 3: the level (grid, blocks, bombs, liquid), its views, the HUD, the popups and the
 // first-run tutorial levels.
-using System;
 using System.Linq;
 using Assets.Scripts.Game.Controllers;
 using Assets.Scripts.Game.Models.Ads;

@@ -74,9 +74,11 @@ namespace UnityEngine
             FlushDestroyQueue();
         }
 
-        /// <summary>Destroys every object, scene, timer and coroutine, and resets Time (between tests).</summary>
+        /// <summary>Destroys every object as quitting does (OnDisable, OnDestroy), drops scenes, timers and coroutines, and resets Time.</summary>
         public static void Reset()
         {
+            _deferDepth = 0;
+            foreach (var root in _objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(root);
             foreach (var go in _objects.ToList())
             {
                 go.destroyed = true;

@@ -4,6 +4,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -121,11 +123,22 @@ namespace UnityEngine
 
         internal Component AddComponentRaw(Type type)
         {
-            var c = (Component)Activator.CreateInstance(type, true);
+            // Unity makes a component without running a constructor that takes parameters.
+            var c = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? (Component)Activator.CreateInstance(type, true)
+                : Uninitialized(type);
             c.gameObject = this;
             c.name = name;
             Cloner.InitSerializedFields(c);
             components.Add(c);
+            return c;
+        }
+
+        private static Component Uninitialized(Type type)
+        {
+            var c = (Component)RuntimeHelpers.GetUninitializedObject(type);
+            var baseType = typeof(MonoBehaviour).IsAssignableFrom(type) ? typeof(MonoBehaviour) : typeof(Component);
+            baseType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(c, null);
             return c;
         }
 

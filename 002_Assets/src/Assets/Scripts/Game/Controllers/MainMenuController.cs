@@ -39,6 +39,7 @@ namespace Assets.Scripts.Game.Controllers
         NewVersionView _newVersionView;
 
         GameConfigManager _gameConfigManager;
+        GameData _gameData;
 
         [SerializeField] private Button _noAdsButton;
         [SerializeField] private Text _userNameInputField;
@@ -54,9 +55,11 @@ namespace Assets.Scripts.Game.Controllers
                                 SavableLevelStateData savableLevelStateData, UserDataManager userDataManager, 
                                 ChangeUserNameView changeUserNameView, GenericPopup genericPopup,
                                 LoginFailedPopupView loginFailedPopupView, ScheduledPopupsController scheduledPopupsController,
-                                GameConfigManager gameConfigManager, NewVersionView newVersionView, LoginFacebookPopUp loginFacebookPopUp)
+                                GameConfigManager gameConfigManager, NewVersionView newVersionView, LoginFacebookPopUp loginFacebookPopUp,
+                                GameData gameData)
         {
             _loadingView = loadingView;
+            _gameData = gameData;
             _continuePopupView = continuePopupView;
             _savableLevelStateData = savableLevelStateData;
             _scheduledPopupsController = scheduledPopupsController;
@@ -334,6 +337,7 @@ namespace Assets.Scripts.Game.Controllers
             }
             else
             {
+                _gameData.GameMode.Value = GameMode.Classic;
                 LoadLevel();
             }
         }

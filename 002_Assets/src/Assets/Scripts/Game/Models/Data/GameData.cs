@@ -64,6 +64,9 @@ namespace Assets.Scripts.Game.Models.Data
         public GameData()
         { 
             Width = 7;
+            // Classic games are played and ranked at Medium, the difficulty every high-score
+            // reader uses.
+            Difficulty = Difficulty.Medium;
             BombAmount = new IntReactiveProperty();
             StarCount = new IntReactiveProperty();
             LevelNo = new IntReactiveProperty();

@@ -168,9 +168,9 @@ namespace Assets.Scripts.Game.Models.Levels
                     if (excludeFallers && block.Type == BlockType.Faller) continue;
                     var coord = new Vector2Int(j, i);
                     block.transform.localPosition = Grid.GetIndexLocation(coord);
-                    // Blocks at or under the highest closed row settle as spilled; those above it
-                    // are unstable.
-                    block.Type = coord.y <= lowestRow ? BlockType.Spilled : BlockType.Unstable;
+                    // Blocks at or under the highest closed row are locked as unstable; those
+                    // above it settle as spilled.
+                    block.Type = coord.y <= lowestRow ? BlockType.Unstable : BlockType.Spilled;
                     if (!block.Enabled)
                     {
                         // Disabled cells get a fresh standard extension.

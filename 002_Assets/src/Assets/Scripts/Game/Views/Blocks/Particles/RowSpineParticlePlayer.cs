@@ -22,12 +22,12 @@ namespace Assets.Scripts.Game.Views.Blocks.Particles
 
         /// <summary>
         /// Both properties look the component up lazily and cache it after the first successful
-        /// lookup.
+        /// lookup; the player is still inactive the first time, so inactive children count.
         /// </summary>
         private SkeletonAnimation SkeletonAnimation
             => _skeletonAnimation
                ? _skeletonAnimation
-               : _skeletonAnimation = GetComponentInChildren<SkeletonAnimation>();
+               : _skeletonAnimation = GetComponentInChildren<SkeletonAnimation>(true);
 
         private MeshRenderer MeshRenderer
             => _meshRenderer

@@ -86,6 +86,7 @@ namespace Assets.Scripts.Game.Views.UI.MainMenu
         {
             // Listeners reset the game state before the level loads; the order matters.
             OnNewGame.SafeInvoke();
+            _gameData.GameMode.Value = GameMode.Classic;
             _mainMenuController.LoadLevel();
         }
 
