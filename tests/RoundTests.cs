@@ -53,10 +53,15 @@ namespace Tests
         public void A_round_left_on_the_death_row_is_lost()
         {
             var session = Play.StartGame();
+            var level = Play.Level;
             var lost = false;
-            Play.Level.OnLevelOver += success => lost |= !success;
+            level.OnLevelOver += success => lost |= !success;
+            // A column drawn up to the faller's lowest cell stops it where it spawned.
+            var lowest = level.Faller.Blocks.OrderBy(b => b.Coordinate.y).First().Coordinate;
+            for (var y = 0; y < lowest.y; y++)
+                Assert.Equal(LevelInteractionResult.Draw, level.Interact(new Vector2Int(lowest.x, y)));
 
-            Assert.True(session.RunUntil(() => lost, 120f));
+            Assert.True(session.RunUntil(() => lost, 10f));
             var grid = Play.Level.Grid;
             Assert.Contains(Enumerable.Range(0, 7), x => Enumerable.Range(10, grid.Dimensions.y - 10).Any(y => grid[x, y].Enabled));
         }
