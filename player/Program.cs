@@ -8,7 +8,7 @@ namespace Player
 {
     public static class Program
     {
-        private const string Help = "commands: tap X Y | drag X1 Y1 X2 Y2 | click NAME | type NAME TEXT | wait SECONDS | screen | quit";
+        private const string Help = "commands: tap X Y | drag X1 Y1 X2 Y2 | click NAME | type NAME TEXT | wait SECONDS | network on|off | screen | quit";
 
         public static int Main(string[] args)
         {
@@ -56,6 +56,11 @@ namespace Player
                     if (parts.Length != 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) || seconds < 0)
                         return "usage: wait SECONDS";
                     session.Wait(seconds);
+                    return null;
+                case "network":
+                    // The device's connection switched on or off, as airplane mode would.
+                    if (parts.Length != 2 || (parts[1] != "on" && parts[1] != "off")) return "usage: network on|off";
+                    UnityEngine.Application.SetInternetReachability(parts[1] == "on" ? UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork : UnityEngine.NetworkReachability.NotReachable);
                     return null;
                 case "screen":
                     return ScreenView.Render();

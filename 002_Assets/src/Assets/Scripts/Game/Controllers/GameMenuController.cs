@@ -78,11 +78,14 @@ namespace Assets.Scripts.Game.Controllers
                 if (watchAdPopup.ShouldOpenNoInternetPopup())
                 {
                     noInternetPopup.Show();
-                    noInternetPopup.OnCloseComplete += () =>
+                    Action onNoInternetClosed = null;
+                    onNoInternetClosed = () =>
                     {
+                        noInternetPopup.OnCloseComplete -= onNoInternetClosed;
                         gameOverView.Show();
                         _gameController.FireGameOver();
                     };
+                    noInternetPopup.OnCloseComplete += onNoInternetClosed;
                 }
                 else if (!watchAdPopup.IsRewardedVideoSuccess())
                 {
