@@ -1,0 +1,226 @@
+using System;
+using System.Linq;
+using Assets.Scripts.Game.Controllers;
+using Assets.Scripts.Game.Models.Data;
+using Assets.Scripts.Game.Views.UI.GameUI;
+using Assets.Scripts.Game.Views.UI.General;
+using Assets.Scripts.Helpers.Request.Server;
+using Assets.Scripts.Helpers.Utility;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Player;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Xunit;
+using Zenject;
+
+namespace Tests
+{
+    /// <summary>A lost round: the continue by rewarded video, the game over screen, the replay with its interstitial, the banner and the ad pacing.</summary>
+    public class LostRoundTests : IDisposable
+    {
+        private int _gameOvers, _restarts;
+
+        public LostRoundTests()
+        {
+            GameController.GameOver += CountGameOver;
+            GameController.GameRestart += CountRestart;
+        }
+
+        public void Dispose()
+        {
+            GameController.GameOver -= CountGameOver;
+            GameController.GameRestart -= CountRestart;
+        }
+
+        private void CountGameOver() => _gameOvers++;
+        private void CountRestart() => _restarts++;
+
+        private static T Scene<T>() => UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<T>();
+
+        /// <summary>A column drawn up to the faller's lowest cell stops it where it spawned, and the round is lost.</summary>
+        private static void Lose(Session session)
+        {
+            var level = Play.Level;
+            var lowest = level.Faller.Blocks.OrderBy(b => b.Coordinate.y).First().Coordinate;
+            for (var y = 0; y < lowest.y; y++)
+                if (!level.Grid[lowest.x, y].Enabled) Assert.Null(session.Tap(lowest.x, y));
+        }
+
+        /// <summary>The game's own record of the no-ads purchase, as a PurchaseSuccess stores it, once user data is loaded.</summary>
+        private static void BuyNoAds(Session session)
+        {
+            var users = Play.Resolve<UserDataManager>();
+            Assert.True(session.RunUntil(() => users.UserData != null, 10f));
+            users.SetNoAdsPurchased();
+        }
+
+        private static int Landed(Assets.Scripts.Game.Models.Levels.LevelManager level)
+        {
+            var count = 0;
+            level.Grid.ForEach((c, b) => { if (b.Enabled && b.Type != Assets.Scripts.Game.Models.Blocks.BlockType.Faller) count++; });
+            return count;
+        }
+
+        [Fact]
+        public void Watching_the_video_drops_the_8_row_bomb_and_play_goes_on()
+        {
+            var session = Play.StartGame();
+            var popup = Scene<WatchAdPopup>();
+            Lose(session);
+            Assert.True(session.RunUntil(() => popup.gameObject.activeSelf, 10f));
+            Assert.Equal(1, Play.Resolve<GameData>().ContinuesSpent.Value);
+
+            var landed = Landed(Play.Level);
+            var lost = Play.Level.Faller;
+            Assert.Null(session.Click("WatchVideoButton"));
+            Assert.Contains("InGameRewarded: Finished", Advertisement.Shows);
+            var level = Play.Level;
+            Assert.True(session.RunUntil(() => !popup.gameObject.activeSelf && level.Faller != lost && !level.PostRound && level.Faller.Blocks.Count > 0, 15f));
+            // The drawn column held rows 0..9: the bomb wiped its lowest eight rows.
+            Assert.True(Landed(level) <= landed - GameRules.AdBombWipedRowAmount, Landed(level) + " of " + landed);
+            Assert.DoesNotContain(Enumerable.Range(0, 7), x => level.Grid[x, 10].Enabled && level.Grid[x, 10].Type != Assets.Scripts.Game.Models.Blocks.BlockType.Faller);
+            Assert.False(Scene<GameOverView>().gameObject.activeSelf);
+            Assert.Equal(0, _gameOvers);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void The_countdown_ends_the_game_once_and_offline_the_notice_comes_first_and_only_once()
+        {
+            var session = Play.StartGame();
+            var over = Scene<GameOverView>();
+            Lose(session);
+            Assert.True(session.RunUntil(() => Scene<WatchAdPopup>().gameObject.activeSelf, 10f));
+            session.Wait(5f);
+            Assert.False(over.gameObject.activeSelf);
+            Assert.True(session.RunUntil(() => over.gameObject.activeSelf, 5f));
+            Assert.Equal(1, _gameOvers);
+
+            session = Play.StartGame();
+            over = Scene<GameOverView>();
+            var notice = Scene<NoInternetPopupView>();
+            Lose(session);
+            Assert.True(session.RunUntil(() => Scene<WatchAdPopup>().gameObject.activeSelf, 10f));
+            Application.SetInternetReachability(NetworkReachability.NotReachable);
+            Assert.Null(session.Click("WatchVideoButton"));
+            Assert.True(session.RunUntil(() => notice.gameObject.activeSelf, 2f));
+            Assert.DoesNotContain(Advertisement.Shows, s => s.StartsWith("InGameRewarded"));
+            Assert.False(over.gameObject.activeSelf);
+            Assert.Null(session.Click("NoInternetCloseButton"));
+            Assert.True(session.RunUntil(() => over.gameObject.activeSelf, 2f));
+            Assert.Equal(2, _gameOvers);
+
+            // The no-ads button offline opens the same notice; closing it is no second game over.
+            Assert.Null(session.Click("NoAdsButton"));
+            Assert.True(session.RunUntil(() => notice.gameObject.activeSelf, 2f));
+            Assert.Null(session.Click("NoInternetCloseButton"));
+            session.Wait(1f);
+            Assert.Equal(2, _gameOvers);
+        }
+
+        [Fact]
+        public void Game_over_shows_score_best_stars_badge_and_the_players_row_celebrates_a_record_and_syncs()
+        {
+            var session = Play.StartGame(() => ObscuredPrefs.SetLong(GameData.DifficultyHighScorePrefPrefix + Difficulty.Medium, 50));
+            var gameData = Play.Resolve<GameData>();
+            var over = Scene<GameOverView>();
+            gameData.ContinuesSpent.Value = GameRules.ContinueLimit;
+            gameData.ClassicScore.Value = 1200;
+            var syncs = 0;
+            Play.Server.Log = line => { if (line.StartsWith("/user/syncUserData -> 200")) syncs++; };
+            try
+            {
+                Lose(session);
+                Assert.True(session.RunUntil(() => over.gameObject.activeSelf, 10f));
+                Assert.False(Scene<WatchAdPopup>().gameObject.activeSelf);
+                Assert.Equal("1,200", over.ScoreText.text);
+                Assert.Equal("1,200", over.HighScoreText.text);
+                Assert.Equal(gameData.StarCount.Value.ToString(), over.StarCountText.text);
+                Assert.NotNull(over.Badge.sprite);
+                Assert.True(over.transform.Find("Buttons/NoAdsButton").gameObject.activeSelf);
+                Assert.True(over.transform.Find("Buttons/FacebookButton").gameObject.activeSelf);
+                Assert.True(session.RunUntil(() => over.transform.Find("BadgeAndGlows/Badge").localScale.x > 1.1f, 3f));
+
+                var user = Play.Resolve<UserDataManager>().UserData;
+                var rows = over.GetComponentsInChildren<InGameLeaderboardElementView>().Where(r => r.IsActive).ToList();
+                var mine = Assert.Single(rows, r => r.UserId == user.userId);
+                Assert.Equal("1,200", mine.transform.Find("_scoreText").GetComponent<TMPro.TextMeshProUGUI>().text);
+                Assert.True(session.RunUntil(() => syncs > 0, 5f));
+                Assert.Equal(1, _gameOvers);
+            }
+            finally
+            {
+                Play.Server.Log = null;
+            }
+        }
+
+        [Fact]
+        public void Replay_from_game_over_shows_an_interstitial_unless_ads_are_bought_and_the_pause_menu_restarts_straight()
+        {
+            var session = Play.StartGame();
+            Play.Resolve<GameData>().ContinuesSpent.Value = GameRules.ContinueLimit;
+            Lose(session);
+            Assert.True(session.RunUntil(() => Scene<GameOverView>().gameObject.activeSelf, 10f));
+            Assert.Null(session.Click("ReplayButton"));
+            Assert.Contains("InGameInterstitial: Finished", Advertisement.Shows);
+            Assert.Equal(1, _restarts);
+            Assert.True(session.RunUntil(() => Play.Level.Faller.Blocks.Count > 0 && !Scene<GameOverView>().gameObject.activeSelf, 5f));
+            Assert.Equal(0, Play.Resolve<GameData>().ContinuesSpent.Value);
+
+            Assert.Null(session.Click("PauseButton"));
+            Assert.True(session.RunUntil(() => Session.FindButton("RestartButton") != null, 2f));
+            Assert.Null(session.Click("RestartButton"));
+            Assert.Equal(2, _restarts);
+            Assert.Single(Advertisement.Shows, s => s.StartsWith("InGameInterstitial"));
+
+            session = Play.StartGame();
+            BuyNoAds(session);
+            Play.Resolve<GameData>().ContinuesSpent.Value = GameRules.ContinueLimit;
+            Lose(session);
+            var over = Scene<GameOverView>();
+            Assert.True(session.RunUntil(() => over.gameObject.activeSelf, 10f));
+            Assert.False(over.transform.Find("Buttons/NoAdsButton").gameObject.activeSelf);
+            Assert.Null(session.Click("ReplayButton"));
+            Assert.DoesNotContain(Advertisement.Shows, s => s.StartsWith("InGameInterstitial"));
+            Assert.Equal(3, _restarts);
+        }
+
+        [Fact]
+        public void The_banner_shows_and_takes_room_but_not_for_a_buyer_of_no_ads()
+        {
+            var session = Play.StartGame();
+            var banner = (RectTransform)session.Find<BannerAdAdapterView>().transform;
+            Assert.True(session.RunUntil(() => Advertisement.Shows.Contains("InGameBanner: banner shown"), 5f));
+            Assert.True(banner.offsetMax.y < 0);
+
+            session = Play.StartAtMainMenu();
+            BuyNoAds(session);
+            Assert.Null(session.Click("PlayButton"));
+            Assert.True(session.RunUntil(() => session.ActiveScene == "Game", 10f));
+            session.Wait(3f);
+            Assert.DoesNotContain(Advertisement.Shows, s => s.StartsWith("InGameBanner"));
+            Assert.Equal(0f, ((RectTransform)session.Find<BannerAdAdapterView>().transform).offsetMax.y);
+        }
+
+        [Fact]
+        public void An_ad_cell_spawns_when_its_pacing_allows_and_its_spawn_time_holds_the_next_one_back()
+        {
+            var session = Play.StartGame();
+            var adData = Play.Resolve<AdData>();
+            var level = Play.Level;
+            var due = PliqUtils.CurrentTime.AddSeconds(-GameRules.AdShowFrequency - 1);
+            adData.LastWatchedAdTimes[InGameAdTypes.AdBlock] = due;
+            var first = level.Faller;
+            Play.FillUnderFaller(session);
+            Assert.True(session.RunUntil(() => level.Faller != first && level.Faller.Blocks.Count > 0 && !level.PostRound, 15f));
+            Assert.Single(level.Faller.Blocks, b => b.Block.BlockExtension is Assets.Scripts.Game.Models.Blocks.BlockModels.AdBlockExtension);
+            Assert.True(adData.LastWatchedAdTimes[InGameAdTypes.AdBlock] > due);
+            Assert.False(adData.CheckAdShowRequirements(InGameAdTypes.AdBlock));
+
+            adData.LastWatchedAdTimes[InGameAdTypes.AdBlock] = due;
+            Assert.True(adData.CheckAdShowRequirements(InGameAdTypes.AdBlock));
+            BuyNoAds(session);
+            Assert.False(adData.CheckAdShowRequirements(InGameAdTypes.AdBlock));
+        }
+    }
+}
