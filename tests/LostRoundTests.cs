@@ -61,6 +61,29 @@ namespace Tests
             return count;
         }
 
+        /// <summary>Another player on the game server, registered and synced with the given high score, as their own game would.</summary>
+        private static string Seed(string name, int highScore)
+        {
+            var http = new System.Net.Http.HttpClient { BaseAddress = new Uri("http://127.0.0.1:" + Play.Server.Port) };
+            System.Text.Json.Nodes.JsonNode Post(string path, string token, params (string, string)[] form)
+            {
+                var request = new System.Net.Http.HttpRequestMessage(System.Net.Http.HttpMethod.Post, path)
+                {
+                    Content = new System.Net.Http.FormUrlEncodedContent(form.Select(f => new System.Collections.Generic.KeyValuePair<string, string>(f.Item1, f.Item2)))
+                };
+                if (token != null) request.Headers.Add("x-access-token", token);
+                return System.Text.Json.Nodes.JsonNode.Parse(http.Send(request).Content.ReadAsStringAsync().Result);
+            }
+            var id = (string)Post("/user/registerUser", null, ("deviceUniqueId", Guid.NewGuid().ToString("N")))["id"];
+            var token = (string)Post("/user/loginUser", null, ("userId", id))["token"];
+            Post("/user/syncUserData", token, ("userData", "{\"userName\":\"" + name + "\",\"userProgress\":{\"highScore\":" + highScore + ",\"starCount\":0}}"));
+            return id;
+        }
+
+        private static string RankOf(GameOverView over, string userId) =>
+            over.GetComponentsInChildren<InGameLeaderboardElementView>().Single(r => r.IsActive && r.UserId == userId)
+                .transform.Find("_rankText").GetComponent<TMPro.TextMeshProUGUI>().text;
+
         [Fact]
         public void Watching_the_video_drops_the_8_row_bomb_and_play_goes_on()
         {
@@ -221,6 +244,34 @@ namespace Tests
             Assert.True(adData.CheckAdShowRequirements(InGameAdTypes.AdBlock));
             BuyNoAds(session);
             Assert.False(adData.CheckAdShowRequirements(InGameAdTypes.AdBlock));
+        }
+        [Fact]
+        public void A_new_best_moves_the_player_up_past_only_the_players_it_beats()
+        {
+            Seed("First", 100000);
+            var second = Seed("Second", 50000);
+            var third = Seed("Third", 40000);
+            var session = Play.StartGame();
+            var gameData = Play.Resolve<GameData>();
+            var over = Scene<GameOverView>();
+            var me = Play.Resolve<UserDataManager>().UserData.userId;
+            var lost = Play.Level.Faller;
+            foreach (var score in new[] { 45000, 60000 })
+            {
+                if (score != 45000)
+                    Assert.True(session.RunUntil(() => Play.Level.Faller != lost && Play.Level.Faller.Blocks.Count > 0 && !over.gameObject.activeSelf, 5f));
+                lost = Play.Level.Faller;
+                gameData.ContinuesSpent.Value = GameRules.ContinueLimit;
+                gameData.ClassicScore.Value = score;
+                Lose(session);
+                Assert.True(session.RunUntil(() => over.gameObject.activeSelf, 10f), "game over at " + score);
+                if (score == 45000)
+                {
+                    Assert.Equal(new[] { "2", "3", "4" }, new[] { second, me, third }.Select(id => RankOf(over, id)));
+                    Assert.Null(session.Click("ReplayButton"));
+                }
+            }
+            Assert.Equal(new[] { "2", "3", "4" }, new[] { me, second, third }.Select(id => RankOf(over, id)));
         }
     }
 }

@@ -207,13 +207,15 @@ namespace Assets.Scripts.Game.Views.UI.GameUI
                 var list = _lastRankingList.OrderByDescending(x => x.generalScore).ToList();
                 var actualIndex = list.IndexOf(userRanking);
                 // Ranks are only shifted when the sorted position differs from the stored rank.
-                if (actualIndex != prevRank)
+                if (actualIndex + 1 != prevRank)
                 {
-                    userRanking.rank = actualIndex;
+                    userRanking.rank = actualIndex + 1;
 
-                    for (int i = actualIndex; i < _lastRankingList.Count; i++)
+                    // Only the players the player passed move down one place.
+                    for (int i = actualIndex + 1; i < list.Count; i++)
                     {
-                        _lastRankingList[i].rank++;
+                        if (list[i].rank < prevRank)
+                            list[i].rank++;
                     }
 
                 }
