@@ -209,7 +209,7 @@ namespace Tests
         }
 
         [Fact]
-        public void The_banner_shows_and_takes_room_but_not_for_a_buyer_of_no_ads()
+        public void The_banner_shows_and_takes_room_but_not_for_a_buyer_of_no_ads_and_hides_where_ads_are_unsupported()
         {
             var session = Play.StartGame();
             var banner = (RectTransform)session.Find<BannerAdAdapterView>().transform;
@@ -223,6 +223,21 @@ namespace Tests
             session.Wait(3f);
             Assert.DoesNotContain(Advertisement.Shows, s => s.StartsWith("InGameBanner"));
             Assert.Equal(0f, ((RectTransform)session.Find<BannerAdAdapterView>().transform).offsetMax.y);
+
+            // Where the ad service is unsupported, leaving the game hides the banner without a fault.
+            Environment.SetEnvironmentVariable("ADS_UNSUPPORTED", "1");
+            try
+            {
+                session = Play.StartGame();
+                Assert.Null(session.Click("PauseButton"));
+                Assert.Null(session.Click("MainMenuButton"));
+                Assert.True(session.RunUntil(() => session.ActiveScene == "MainMenu", 10f));
+                Assert.Empty(EngineLoop.Exceptions);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ADS_UNSUPPORTED", null);
+            }
         }
 
         [Fact]

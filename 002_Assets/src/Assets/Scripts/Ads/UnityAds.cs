@@ -423,7 +423,11 @@ namespace Assets.Scripts.Ads
 
 		public void Destroy()
 		{
-			_disposable.Dispose();
+			// Null where the ad service is unsupported (Init returned early).
+			if (_disposable != null)
+			{
+				_disposable.Dispose();
+			}
 		}
 
 		public bool IsBannerReady()
