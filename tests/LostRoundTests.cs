@@ -170,6 +170,11 @@ namespace Tests
                 Assert.Equal("1,200", mine.transform.Find("_scoreText").GetComponent<TMPro.TextMeshProUGUI>().text);
                 Assert.True(session.RunUntil(() => syncs > 0, 5f));
                 Assert.Equal(1, _gameOvers);
+
+                // A first Facebook login from the game over screen hides its button and asks for a name.
+                Assert.Null(session.Click("FacebookButton"));
+                Assert.True(session.RunUntil(() => session.Find<ChangeUserNameView>() != null, 5f));
+                Assert.False(over.transform.Find("Buttons/FacebookButton").gameObject.activeSelf);
             }
             finally
             {
