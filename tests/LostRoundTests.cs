@@ -54,13 +54,6 @@ namespace Tests
             users.SetNoAdsPurchased();
         }
 
-        private static int Landed(Assets.Scripts.Game.Models.Levels.LevelManager level)
-        {
-            var count = 0;
-            level.Grid.ForEach((c, b) => { if (b.Enabled && b.Type != Assets.Scripts.Game.Models.Blocks.BlockType.Faller) count++; });
-            return count;
-        }
-
         /// <summary>Another player on the game server, registered and synced with the given high score, as their own game would.</summary>
         private static string Seed(string name, int highScore)
         {
@@ -93,14 +86,16 @@ namespace Tests
             Assert.True(session.RunUntil(() => popup.gameObject.activeSelf, 10f));
             Assert.Equal(1, Play.Resolve<GameData>().ContinuesSpent.Value);
 
-            var landed = Landed(Play.Level);
-            var lost = Play.Level.Faller;
+            var level = Play.Level;
+            var lost = level.Faller;
+            var wiped = -1;
+            Scene<Assets.Scripts.Game.Models.Bombs.AtomBomb>().OnExplode += () =>
+                wiped = Enumerable.Range(0, 10).Count(y => Enumerable.Range(0, 7).All(x => !level.Grid[x, y].Enabled));
             Assert.Null(session.Click("WatchVideoButton"));
             Assert.Contains("InGameRewarded: Finished", Advertisement.Shows);
-            var level = Play.Level;
             Assert.True(session.RunUntil(() => !popup.gameObject.activeSelf && level.Faller != lost && !level.PostRound && level.Faller.Blocks.Count > 0, 15f));
-            // The drawn column held rows 0..9: the bomb wiped its lowest eight rows.
-            Assert.True(Landed(level) <= landed - GameRules.AdBombWipedRowAmount, Landed(level) + " of " + landed);
+            // At the blast the drawn column (rows 0..9) has lost its lowest eight rows.
+            Assert.Equal(GameRules.AdBombWipedRowAmount, wiped);
             Assert.DoesNotContain(Enumerable.Range(0, 7), x => level.Grid[x, 10].Enabled && level.Grid[x, 10].Type != Assets.Scripts.Game.Models.Blocks.BlockType.Faller);
             Assert.False(Scene<GameOverView>().gameObject.activeSelf);
             Assert.Equal(0, _gameOvers);
