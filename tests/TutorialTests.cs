@@ -85,6 +85,7 @@ namespace Tests
             Assert.False(tutorial.WorldDimmer.gameObject.activeSelf);
             Assert.Equal(new[] { "create", "delete", "slide_create", "slide_delete", "match1", "fast_drop1", "match2", "fast_drop2",
                 "match3", "fast_drop3", "match4", "fast_drop4" }, Steps());
+            Assert.Contains("tutorial_start {tutorial_id=BasicTutorial}", FirebaseAnalytics.Events);
             Assert.Contains("start {mode=Classic}", FirebaseAnalytics.Events);
             Assert.Contains(UnityEngine.Analytics.Analytics.Events, e => e.Contains("step_name=fast_drop4"));
 
