@@ -37,6 +37,8 @@ namespace Player
                 .Concat(Object.FindObjectsOfType<TMP_Text>().Select(t => (t.gameObject, t.text)))
                 .Where(t => !string.IsNullOrEmpty(t.text) && !(t.gameObject.transform.parent != null && t.gameObject.GetComponentInParent<Block>() != null));
             foreach (var (go, text) in texts) sb.AppendLine($"text {go.name}: {text.Replace("\n", " ")}");
+            var toggles = Object.FindObjectsOfType<VisualToggle>().Select(t => t.gameObject.name + (t.State ? " on" : " off")).ToList();
+            if (toggles.Any()) sb.AppendLine("toggles: " + string.Join(", ", toggles));
             var popups = Object.FindObjectsOfType<Popup>().Select(p => p.GetType().Name).ToList();
             sb.AppendLine("popups: " + (popups.Any() ? string.Join(", ", popups) : "none"));
             var buttons = Object.FindObjectsOfType<Button>()

@@ -39,8 +39,6 @@ public class NotificationGenericPopup : Popup
 
         _noButton.onClick.AddListener(() =>
         {
-            // Declining also stores true, so the flag is set after either answer.
-            ObscuredPrefs.SetBool("NotificationSubscribed",true);
             Hide();
         });
     }

@@ -370,6 +370,7 @@ namespace Assets.Scripts.Notification
                 return;
             }
 
+            SetSubscription(true);
             OnRegisterCompleted?.Invoke(true);
         }
         

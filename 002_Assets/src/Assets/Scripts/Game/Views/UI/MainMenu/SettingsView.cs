@@ -160,6 +160,7 @@ namespace Assets.Scripts.Game.Views.UI.MainMenu
         {
             // Set before the base Show so the toggle matches the stored subscription when the
             // popup appears.
+            _notificationsRegistered = ObscuredPrefs.GetBool("NotificationSubscribed");
             _notificationToggle.State = _notificationsRegistered;
 
             base.Show();

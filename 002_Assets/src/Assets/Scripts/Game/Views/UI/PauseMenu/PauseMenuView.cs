@@ -71,6 +71,7 @@ namespace Assets.Scripts.Game.Views.UI.PauseMenu
         public override void Show()
         {
             // Set before base.Show so the toggle shows the stored choice when it appears.
+            _notificationsRegistered = ObscuredPrefs.GetBool("NotificationSubscribed");
             _notificationToggle.State = _notificationsRegistered;
             
             base.Show();
