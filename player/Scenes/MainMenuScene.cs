@@ -74,7 +74,8 @@ namespace Player
             Set(controller, "_noAdsButton", Button("NoAdsButton", ui.transform, offers.NoAds.Show, -380, 480, 240, 140));
             Button("PlayButton", ui.transform, controller.PlayButtonClicked, 0, 0, 500, 220);
             Button("SettingsButton", ui.transform, settings.Show, 380, 480, 240, 140);
-            Add<RateUsButtonView>(Button("RateUsButton", ui.transform, null, 380, -600, 240, 140).gameObject);
+            var rateUsButton = Add<RateUsButtonView>(Button("RateUsButton", ui.transform, null, 380, -600, 240, 140).gameObject);
+            Set(rateUsButton, "_notificationBadge", Label("RateUsDot", rateUsButton.transform, "•", 100, 50, 40, 40).gameObject);
             Add<LogoAnimator>(Button("LogoButton", ui.transform, null, 0, 300, 600, 200).gameObject);
             UI("Version", ui.transform, 0, -920, 600, 60, typeof(TextMeshProUGUI), typeof(VersionTextView));
             Badges(canvas, ui.transform, dimmer);
@@ -138,8 +139,13 @@ namespace Player
             var view = panel.GetComponent<BadgesView>();
             Set(view, "_dimmer", dimmer);
             Set(view, "_snappingScroll", scroll.GetComponent<HorizontalSnappingScroll>());
-            Set(view, "_badgeViews", Many(GameRules.BadgesPerRank, i =>
-                UI("Badge" + (i + 1), scroll.transform, -360 + 180 * (i % 5), 300 - 250 * (i / 5), 160, 200, typeof(BadgeView)).GetComponent<BadgeView>()));
+            Set(view, "_badgeViews", Many(GameRules.BadgesPerRank, i => Badge("Badge" + (i + 1), scroll.transform, -360 + 180 * (i % 5), 300 - 250 * (i / 5))));
+            var indicator = UI("PageIndicator", content.transform, 0, -620, 600, 60, typeof(SnappingScrollPageIndicator)).GetComponent<SnappingScrollPageIndicator>();
+            indicator.SnappingScroll = scroll.GetComponent<HorizontalSnappingScroll>();
+            indicator.ActiveColors = new[] { Color.white };
+            indicator.InactiveColor = Color.gray;
+            indicator.ElementPrefab = UI("Dot", indicator.transform, 0, 0, 40, 40, typeof(Image)).GetComponent<Image>();
+            indicator.ElementPrefab.gameObject.SetActive(false);
             var notificationBadge = UI("NotificationBadge", panel.transform, 420, 780, 80, 80, typeof(Image));
             UI("Count", notificationBadge.transform, 0, 0, 80, 80, typeof(TextMeshProUGUI));
             Set(view, "_notificationBadge", notificationBadge);
@@ -148,6 +154,18 @@ namespace Player
             Button("BadgesCloseButton", content.transform, () => slide.State = false, 440, 650, 120, 120);
             Button("BadgesButton", menu, slide.Toggle, -380, -600, 240, 140);
             content.SetActive(false);
+        }
+
+        /// <summary>A badge slot: its icon, and a locked face (the stars still needed) or an unlocked one.</summary>
+        private static BadgeView Badge(string name, Transform parent, float x, float y)
+        {
+            var badge = UI(name, parent, x, y, 160, 200, typeof(BadgeView)).GetComponent<BadgeView>();
+            Set(badge, "_icon", UI("Icon", badge.transform, 0, 20, 140, 140, typeof(Image)).GetComponent<Image>());
+            var locked = UI("Locked", badge.transform, 0, -80, 160, 40);
+            Set(badge, "_lockedGameObject", locked);
+            Set(badge, "_remainingStarText", UI("StarsNeeded", locked.transform, 0, 0, 160, 40, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Set(badge, "_unlockedGameObject", Label("Unlocked", badge.transform, name + " unlocked", 0, -80, 160, 40).gameObject);
+            return badge;
         }
 
         /// <summary>Shows itself after Common until it is accepted (the menu and the first game both hold it).</summary>
