@@ -22,6 +22,7 @@ namespace Player
 
             // Every clip type has its own blank clip at full volume (a missing type throws when played).
             var audio = Obj("AudioManager", null, typeof(AudioManager)).GetComponent<AudioManager>();
+            audio.SkipSavingMasterVolume = true; // the master volume only fades (pause, game over, ads); not a setting
             Set(audio, "_audioClips", Enum.GetValues(typeof(AudioClipType)).Cast<AudioClipType>().ToDictionary(
                 type => type, type => new AudioManager.AudioClipVolumePair(AudioClip.Create(type.ToString(), 44100, 1, 44100, false), 1f)));
 

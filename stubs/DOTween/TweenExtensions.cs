@@ -109,6 +109,8 @@ namespace DG.Tweening
             DOTween.Despawn(t);
         }
 
+        public static bool IsActive(this Tween t) => t != null && t.active;
+
         public static T Play<T>(this T t) where T : Tween
         {
             if (t != null && t.active && t.sequenceParent == null && !t.isComplete) t.isPlaying = true;

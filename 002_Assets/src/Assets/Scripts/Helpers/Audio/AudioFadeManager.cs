@@ -20,15 +20,24 @@ namespace Assets.Scripts.Helpers.Audio
 		{
 			_audioManager = audioManager;
 			_fadeOutSources = new LinkedList<object>();
+		}
 
-			// A single reusable tween, kept alive with SetAutoKill(false) and run on unscaled time
-			// so fades still play while the game is paused.
-			_fadeTweener = DOTween.To(
-					() => _audioManager.MasterVolume.Value,
-					val => _audioManager.MasterVolume.Value = val, 1,
-					FadeDuration)
-				.SetAutoKill(false)
-				.SetUpdate(true);
+		/// <summary>
+		/// A single reusable tween, kept alive with SetAutoKill(false) and run on unscaled time so
+		/// fades still play while the game is paused; made again when a scene load killed it.
+		/// </summary>
+		private Tweener FadeTweener
+		{
+			get
+			{
+				if (_fadeTweener.IsActive()) return _fadeTweener;
+				return _fadeTweener = DOTween.To(
+						() => _audioManager.MasterVolume.Value,
+						val => _audioManager.MasterVolume.Value = val, 1,
+						FadeDuration)
+					.SetAutoKill(false)
+					.SetUpdate(true);
+			}
 		}
 
 		public void FadeOut(object source)
@@ -44,7 +53,7 @@ namespace Assets.Scripts.Helpers.Audio
 				{
 					// The tween starts from the current volume, so reversing a half-finished fade
 					// does not jump.
-					_fadeTweener
+					FadeTweener
 						.ChangeValues(_audioManager.MasterVolume.Value, FadedVolume)
 						.Play();
 				}
@@ -62,7 +71,7 @@ namespace Assets.Scripts.Helpers.Audio
 
 				if (_fadeOutSources.Count <= 0)
 				{
-					_fadeTweener
+					FadeTweener
 						.ChangeValues(_audioManager.MasterVolume.Value, 1f)
 						.Play();
 				}

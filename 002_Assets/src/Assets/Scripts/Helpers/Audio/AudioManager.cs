@@ -110,9 +110,9 @@ namespace Assets.Scripts.Helpers.Audio
 			
 			// A reused pool source that was time-dependent is dropped from the list when the new
 			// clip is not.
-			if (timeDependent && !_timeDependentAudioSources.Contains(found.Variable1))
+			if (timeDependent)
 			{
-				_timeDependentAudioSources.Add(found.Variable1);
+				if (!_timeDependentAudioSources.Contains(found.Variable1)) _timeDependentAudioSources.Add(found.Variable1);
 			}
 			else
 			{
