@@ -8,7 +8,7 @@ namespace Player
 {
     public static class Program
     {
-        private const string Help = "commands: tap X Y | drag X1 Y1 X2 Y2 | click NAME | type NAME TEXT | wait SECONDS | screen | quit";
+        private const string Help = "commands: tap X Y | drag X1 Y1 X2 Y2 | click NAME | type NAME TEXT | wait SECONDS | screen | options | option NAME [VALUE] | quit";
 
         public static int Main(string[] args)
         {
@@ -59,9 +59,50 @@ namespace Player
                     return null;
                 case "screen":
                     return ScreenView.Render();
+                case "options":
+                case "option":
+                    return Option(session, parts);
                 default:
                     return "unknown command: " + parts[0] + "\n" + Help;
             }
+        }
+
+        /// <summary>
+        /// The debug panel (SRDebugger): `options` lists the options with their values; `option NAME VALUE`
+        /// sets one, `option NAME` presses a button. NAME is the label without spaces, in any case.
+        /// </summary>
+        private static string Option(Session session, string[] parts)
+        {
+            var options = SRF.Service.SRServiceManager.GetService<SRDebugger.Services.IOptionsService>().Options;
+            string Key(SRDebugger.OptionDefinition o) => o.Name.Replace(" ", "");
+            string Show(SRDebugger.OptionDefinition o)
+            {
+                if (o.IsMethod) return $"[{o.Category}] {o.Name}: option {Key(o)}";
+                try { return $"[{o.Category}] {o.Name} = {Convert.ToString(o.GetValue(), CultureInfo.InvariantCulture)}: option {Key(o)} VALUE"; }
+                catch (System.Reflection.TargetInvocationException e) { return $"[{o.Category}] {o.Name} unreadable ({e.InnerException?.GetType().Name}): option {Key(o)} VALUE"; }
+            }
+            if (parts[0] == "options")
+                return parts.Length == 1 ? "options:\n" + string.Join("\n", options.Select(o => "  " + Show(o))) : "usage: options";
+            if (parts.Length < 2 || parts.Length > 3) return "usage: option NAME [VALUE]";
+            var option = options.FirstOrDefault(o => string.Equals(Key(o), parts[1], StringComparison.OrdinalIgnoreCase));
+            if (option == null) return "no option named " + parts[1] + " (see options)";
+            if (option.IsMethod != (parts.Length == 2)) return option.IsMethod ? $"{Key(option)} takes no value" : $"usage: option {Key(option)} VALUE";
+            try
+            {
+                if (option.IsMethod) option.Invoke();
+                else option.SetValue(parts[2]);
+            }
+            catch (Exception e) when (e is FormatException || e is OverflowException)
+            {
+                return $"{parts[2]} is not a {option.PropertyType.Name}";
+            }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                session.Frames(1);
+                return $"{option.Name} failed: {e.InnerException?.GetType().Name}: {e.InnerException?.Message}";
+            }
+            session.Frames(1);
+            return option.IsMethod ? null : Show(option);
         }
     }
 }

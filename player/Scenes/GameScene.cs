@@ -47,6 +47,7 @@ namespace Player
 
             var menu = Obj("GameMenuController", null, typeof(GameMenuController)).GetComponent<GameMenuController>();
             Obj("InputController", null, typeof(InputController));
+            Obj("DebugHelperController", null, typeof(DebugHelperController)); // what the debug options reach
 
             var background = Obj("GridBackground", null, typeof(SpriteRenderer), typeof(GridView));
             background.transform.position = new Vector3(0, Height / 2f, 1);

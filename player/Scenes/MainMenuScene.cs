@@ -21,6 +21,7 @@ namespace Player
             var camera = MainCamera(new Vector3(0, 0, -10), 9.6f);
             EventSystem();
             var controller = Obj("MainMenuController", null, typeof(MainMenuController)).GetComponent<MainMenuController>();
+            Obj("DebugHelperController", null, typeof(DebugHelperController)); // what the debug options reach
             controller.LevelScene = SceneType.Game;
             installer.MainMenuController = controller;
             installer.ScheduledPopupsController = Obj("ScheduledPopupsController", null, typeof(ScheduledPopupsController)).GetComponent<ScheduledPopupsController>();
