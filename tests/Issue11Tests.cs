@@ -18,15 +18,6 @@ namespace Tests
     /// <summary>Issue 11: the debug options panel, the analytics relay and the logger's levels.</summary>
     public class Issue11Tests
     {
-        public Issue11Tests()
-        {
-            // Static events outlive an engine reset: drop the listeners of earlier boots, so only this
-            // boot's controllers report (the game binds them once per process).
-            foreach (var type in new[] { typeof(GameController), typeof(GameMenuController), typeof(LogoAnimator), typeof(ContinuePopupView), typeof(RateUsButtonView) })
-                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType)))
-                    field.SetValue(null, null);
-        }
-
         /// <summary>What both analytics services were given from now on.</summary>
         private static Func<(List<string> firebase, List<string> unity)> Watch()
         {

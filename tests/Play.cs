@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Game.Controllers;
 using Assets.Scripts.Game.Models.Levels;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Player;
@@ -37,6 +39,10 @@ namespace Tests
         {
             _ = Server;
             EngineLoop.Reset();
+            // A new run is a new process: the game's static events hold no listeners of earlier runs.
+            foreach (var type in typeof(GameController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral) field.SetValue(null, null);
             PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
             SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString("N");
             Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
