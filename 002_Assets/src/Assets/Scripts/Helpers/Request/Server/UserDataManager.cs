@@ -492,9 +492,7 @@ namespace Assets.Scripts.Helpers.Request.Server
             UserData.userProgress.starCount = loginUserData.userProgress.starCount;
           }
 
-          // The comparison uses StarCount while the assignment goes to TotalStarCount, so the two
-          // must be kept in step when either changes.
-          if (UserData.userProgress.starCount > _gameData.StarCount.Value)
+          if (UserData.userProgress.starCount > _gameData.TotalStarCount.Value)
           {
             _gameData.TotalStarCount.Value = UserData.userProgress.starCount;
           }

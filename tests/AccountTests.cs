@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Assets.Scripts.Data;
+using Assets.Scripts.Data.Dto;
+using Assets.Scripts.Game.Controllers;
+using Assets.Scripts.Game.Models.Data;
+using Assets.Scripts.Game.Views.UI.MainMenu;
+using Assets.Scripts.Helpers.Request.Server;
+using Assets.Scripts.Helpers.Utility;
+using Assets.Scripts.Social;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Facebook.Unity;
+using Player;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The game server and Facebook: account at start, sync, leaderboards, change name, login and friends, delete.</summary>
+    public class AccountTests
+    {
+        private static readonly HttpClient Http = new HttpClient();
+
+        private static LitJson.JsonData Post(string path, Dictionary<string, string> form, string token = null)
+        {
+            var request = new HttpRequestMessage(System.Net.Http.HttpMethod.Post, $"http://127.0.0.1:{Play.Server.Port}{path}") { Content = new FormUrlEncodedContent(form) };
+            if (token != null) request.Headers.Add("x-access-token", token);
+            return LitJson.JsonMapper.ToObject(Http.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>Another player (or this device from an earlier install) known to the server with a score and stars.</summary>
+        private static string Seed(string device, string name, int highScore, int stars)
+        {
+            var id = (string)Post("/user/registerUser", new Dictionary<string, string> { { "deviceUniqueId", device }, { "userName", name } })["id"];
+            var token = (string)Post("/user/loginUser", new Dictionary<string, string> { { "userId", id }, { "deviceUniqueId", device } })["token"];
+            Post("/user/syncUserData", new Dictionary<string, string>
+            {
+                { "userData", "{\"userId\":\"" + id + "\",\"userName\":\"" + name + "\",\"userProgress\":{\"highScore\":" + highScore + ",\"starCount\":" + stars + "}}" },
+            }, token);
+            return id;
+        }
+
+        private static List<Ranking> Board(string path) =>
+            LitJson.JsonMapper.ToObject<List<Ranking>>(Post(path, new Dictionary<string, string>(), PliqUtils.GetServerToken())["ranking"].ToJson());
+
+        private static UserDataManager Users => Play.Resolve<UserDataManager>();
+
+        private static List<string> ServerLog()
+        {
+            var log = new List<string>();
+            Play.Server.Log = line => { lock (log) log.Add(line); };
+            return log;
+        }
+
+        private static int Count(List<string> log, string path) { lock (log) return log.Count(l => l.StartsWith(path + " -> 200")); }
+
+        /// <summary>GameController's events are static: drop the listeners of the sessions that ran before in this process.</summary>
+        private static void ForgetEarlierSessions()
+        {
+            foreach (var name in new[] { "GameStarted", "GameRestart", "GameOver" })
+                typeof(GameController).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        private static Session StartKnownDevice(int highScore, int stars, Action setup = null)
+        {
+            var session = Play.StartAtMainMenu(() =>
+            {
+                Seed(SystemInfo.deviceUniqueIdentifier, "Me", highScore, stars);
+                setup?.Invoke();
+            });
+            Assert.True(session.RunUntil(() => Users.IsUserLoggedIn() && Users.UserData.userId != null, 5f));
+            return session;
+        }
+
+        /// <summary>Loses the round being played and closes the continue offer, so the game-over overlay shows.</summary>
+        private static void Lose(Session session)
+        {
+            var lowest = Play.Level.Faller.Blocks.OrderBy(b => b.Coordinate.y).First().Coordinate;
+            for (var y = 0; y < lowest.y; y++) Play.Level.Interact(new Vector2Int(lowest.x, y));
+            Assert.True(session.RunUntil(() => Session.FindButton("WatchAdCloseButton") != null, 10f));
+            Assert.Null(session.Click("WatchAdCloseButton"));
+            Assert.True(session.RunUntil(() => Session.FindButton("ReplayButton") != null, 5f));
+        }
+
+        [Fact]
+        public void A_known_device_logs_in_keeps_the_larger_score_and_stars_and_stores_the_token()
+        {
+            StartKnownDevice(500, 30, () =>
+            {
+                ObscuredPrefs.SetLong("TotalStars", 100);
+                ObscuredPrefs.SetLong("HighScoreMedium", 200);
+            });
+
+            var gameData = Play.Resolve<GameData>();
+            Assert.Equal(500, gameData.ClassicHighScores[Difficulty.Medium]);
+            Assert.Equal(100, gameData.TotalStarCount.Value);
+            Assert.Equal("Me", Users.UserData.userName);
+            Assert.Equal(Users.UserData.userId, Board("/ranking/getGeneralLeaderboard").Single().userId);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void Offline_a_registered_player_plays_from_the_device_copy()
+        {
+            var log = ServerLog();
+            var session = Play.StartGame(() =>
+            {
+                Application.SetInternetReachability(NetworkReachability.NotReachable);
+                ObscuredPrefs.SetString("USER_DATA", "{\"userId\":\"77\",\"userName\":\"Offliner\",\"userProgress\":{\"highScore\":300,\"starCount\":12}}");
+            });
+
+            Assert.Equal("Offliner", Users.UserData.userName);
+            Assert.Equal(300, Play.Resolve<GameData>().ClassicHighScores[Difficulty.Medium]);
+            Assert.False(Users.IsUserLoggedIn());
+            Assert.Null(session.Tap(0, 0));
+            Assert.True(Play.Level.Grid[0, 0].Enabled);
+            lock (log) Assert.DoesNotContain(log, l => l.StartsWith("/user/"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void Game_over_restart_and_the_way_home_each_sync_the_profile_with_the_token()
+        {
+            var log = ServerLog();
+            var session = Play.StartGame(ForgetEarlierSessions);
+            Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
+            Play.Resolve<GameData>().ClassicScore.Value = 1234;
+
+            Lose(session);
+            Assert.True(session.RunUntil(() => Count(log, "/user/syncUserData") == 1, 5f));
+            Assert.Equal(1234, Board("/ranking/getGeneralLeaderboard").Single(r => r.userId == Users.UserData.userId).generalScore);
+
+            Assert.Null(session.Click("ReplayButton"));
+            Assert.True(session.RunUntil(() => Count(log, "/user/syncUserData") == 2, 5f));
+
+            Assert.Null(session.Click("PauseButton"));
+            Assert.Null(session.Click("MainMenuButton"));
+            Assert.True(session.RunUntil(() => session.ActiveScene == "MainMenu" && Count(log, "/user/syncUserData") == 3, 10f));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+    }
+}
