@@ -6,6 +6,7 @@ using Assets.Scripts.Data;
 using Assets.Scripts.Data.Dto;
 using Assets.Scripts.Game.Controllers;
 using Assets.Scripts.Game.Models.Data;
+using Assets.Scripts.Game.Views.UI.GameUI;
 using Assets.Scripts.Game.Views.UI.MainMenu;
 using Assets.Scripts.Helpers.Request.Server;
 using Assets.Scripts.Helpers.Utility;
@@ -140,6 +141,55 @@ namespace Tests
             Assert.Null(session.Click("MainMenuButton"));
             Assert.True(session.RunUntil(() => session.ActiveScene == "MainMenu" && Count(log, "/user/syncUserData") == 3, 10f));
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void The_game_over_leaderboard_shows_the_players_from_the_server_sorted_with_ranks()
+        {
+            var tag = Guid.NewGuid().ToString("N").Substring(0, 4);
+            Seed(Guid.NewGuid().ToString("N"), "Ann" + tag, 900000, 5);
+            Seed(Guid.NewGuid().ToString("N"), "Bob" + tag, 400000, 5);
+            var session = Play.StartGame(() => { Seed(SystemInfo.deviceUniqueIdentifier, "Me" + tag, 500000, 5); ForgetEarlierSessions(); });
+            Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
+
+            Lose(session);
+            Assert.True(session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<InGameLeaderboardElementView>().Length >= 3, 5f));
+            var rows = UnityEngine.Object.FindObjectsOfType<InGameLeaderboardElementView>()
+                .Select(r => (Name: Text(r, "_nameText"), Rank: int.Parse(Text(r, "_rankText")))).OrderBy(r => r.Rank).ToList();
+            Assert.Equal(Enumerable.Range(1, rows.Count), rows.Select(r => r.Rank));
+            Assert.Equal(new[] { "Ann" + tag, "Me" + tag, "Bob" + tag }, rows.Select(r => r.Name).Where(n => n.EndsWith(tag)));
+        }
+
+        private static string Text(Component c, string field)
+        {
+            var value = c.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c);
+            return value is Text t ? t.text : ((TMPro.TMP_Text)value).text;
+        }
+
+        [Fact]
+        public void A_cached_leaderboard_comes_back_resorted_with_the_players_new_score_until_it_expires()
+        {
+            Seed(Guid.NewGuid().ToString("N"), "Top", 900000, 5);
+            var log = ServerLog();
+            var session = StartKnownDevice(800000, 5);
+            var rankings = Play.Resolve<RankingManager>();
+            Assert.True(session.RunUntil(() => Count(log, "/ranking/getGeneralLeaderboard") == 1, 5f));
+            session.Wait(0.5f);
+
+            Users.UserData.userProgress.highScore = 2000000;
+            List<Ranking> list = null;
+            rankings.GetGlobalRanking((type, loaded, l) => list = l);
+            Assert.Equal(Users.UserData.userId, list[0].userId);
+            Assert.Equal(Enumerable.Range(1, list.Count), list.Select(r => r.rank));
+            Assert.Equal(list.OrderByDescending(r => r.generalScore).Select(r => r.userId), list.Select(r => r.userId));
+            session.Wait(0.5f);
+            Assert.Equal(1, Count(log, "/ranking/getGeneralLeaderboard"));
+
+            PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", DateTime.Now.AddMinutes(-6).ToString());
+            list = null;
+            rankings.GetGlobalRanking((type, loaded, l) => list = l);
+            Assert.True(session.RunUntil(() => list != null, 5f));
+            Assert.Equal(2, Count(log, "/ranking/getGeneralLeaderboard"));
         }
     }
 }

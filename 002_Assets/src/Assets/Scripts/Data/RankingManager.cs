@@ -648,7 +648,9 @@ namespace Assets.Scripts.Data
             }
 
             // re-sort the leaderboard after update user generalScore
-            rankingList = rankingList.OrderByDescending(s => s.generalScore).ToList();
+            var sortedList = rankingList.OrderByDescending(s => s.generalScore).ToList();
+            rankingList.Clear();
+            rankingList.AddRange(sortedList);
 
             // Ranks start at 1 and go up by one per entry in the sorted order, so ties get
             // different ranks. For example, scores 500, 500, 300 become ranks 1, 2, 3.
