@@ -99,7 +99,8 @@ namespace Tests
             Assert.Equal(500, gameData.ClassicHighScores[Difficulty.Medium]);
             Assert.Equal(100, gameData.TotalStarCount.Value);
             Assert.Equal("Me", Users.UserData.userName);
-            Assert.Equal(Users.UserData.userId, Board("/ranking/getGeneralLeaderboard").Single().userId);
+            var tokenOwner = Post("/user/updateUserName", new Dictionary<string, string> { { "newUserName", "Me" } }, PliqUtils.GetServerToken());
+            Assert.Equal(Users.UserData.userId, (string)tokenOwner["userId"]);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -190,6 +191,121 @@ namespace Tests
             rankings.GetGlobalRanking((type, loaded, l) => list = l);
             Assert.True(session.RunUntil(() => list != null, 5f));
             Assert.Equal(2, Count(log, "/ranking/getGeneralLeaderboard"));
+        }
+
+        private const string FacebookId = "100000000000001";
+
+        private static bool Shown<T>() where T : Component => UnityEngine.Object.FindObjectsOfType<T>().Any(v => v.gameObject.activeInHierarchy);
+
+        [Fact]
+        public void Facebook_login_from_the_menu_links_the_account_logs_in_with_the_servers_id_and_loads_the_friends()
+        {
+            var device = Guid.NewGuid().ToString("N");
+            var seeded = Seed(device, "Linked", 700, 3);
+            var token = (string)Post("/user/loginUser", new Dictionary<string, string> { { "userId", seeded }, { "deviceUniqueId", device } })["token"];
+            var linked = (string)Post("/user/facebookOverride", new Dictionary<string, string> { { "userId", seeded }, { "facebookUserId", FacebookId } }, token)["userId"];
+            var log = ServerLog();
+            var session = Play.StartAtMainMenu();
+            Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
+
+            Assert.Null(session.Click("FacebookLoginButton"));
+            Assert.True(session.RunUntil(() => Users.UserData.userId == linked && Count(log, "/user/loginUser") == 2, 5f));
+            lock (log) Assert.Contains(log, l => l.StartsWith("/user/facebookOverride -> 200") && l.Contains("facebookUserId=" + FacebookId));
+            Assert.Equal(FacebookId, Users.UserData.facebookUserId);
+            Assert.Equal(3, Play.Resolve<SocialController>().FacebookFriendsWhoPlayGameList.Count);
+            Assert.Null(Session.FindButton("FacebookLoginButton"));
+            Assert.True(Shown<ChangeUserNameView>());
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void Facebook_login_from_game_over_hides_its_button_and_offers_the_name()
+        {
+            var session = Play.StartGame(ForgetEarlierSessions);
+            Lose(session);
+
+            Assert.Null(session.Click("FacebookButton"));
+            Assert.True(session.RunUntil(() => Users.UserData.facebookUserId == FacebookId, 5f));
+            Assert.Null(Session.FindButton("FacebookButton"));
+            Assert.True(Shown<ChangeUserNameView>());
+        }
+
+        [Fact]
+        public void A_failed_login_shows_its_popup_and_a_cancelled_one_leaves_no_handler_for_the_next()
+        {
+            var log = ServerLog();
+            var session = Play.StartAtMainMenu();
+            Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
+
+            FB.TestLoginOutcome = TestLoginOutcome.Fail;
+            Assert.Null(session.Click("FacebookLoginButton"));
+            Assert.True(session.RunUntil(Shown<LoginFailedPopupView>, 2f));
+            Assert.Null(session.Click("LoginFailedCloseButton"));
+            Assert.True(session.RunUntil(() => !Shown<LoginFailedPopupView>(), 2f));
+
+            FB.TestLoginOutcome = TestLoginOutcome.Cancel;
+            Assert.Null(session.Click("FacebookLoginButton"));
+            session.Wait(1f);
+            Assert.False(Shown<LoginFailedPopupView>());
+
+            FB.TestLoginOutcome = TestLoginOutcome.Succeed;
+            Assert.Null(session.Click("FacebookLoginButton"));
+            Assert.True(session.RunUntil(() => Count(log, "/user/loginUser") >= 2, 5f));
+            session.Wait(1f);
+            Assert.Equal(1, Count(log, "/user/facebookOverride"));
+            Assert.Equal(2, Count(log, "/user/loginUser"));
+        }
+
+        [Fact]
+        public void A_logged_in_player_renames_with_3_to_11_characters_and_other_lengths_are_refused()
+        {
+            var log = ServerLog();
+            var session = StartKnownDevice(600, 3);
+            Assert.Null(session.Click("FacebookLoginButton"));
+            Assert.True(session.RunUntil(() => Users.UserData.facebookUserId == FacebookId && Shown<ChangeUserNameView>(), 5f));
+            session.Wait(1f);
+            Assert.Null(session.Click("ChangeNameBackButton"));
+            session.Wait(1f);
+            var before = Users.UserData.userName;
+
+            Assert.Null(session.Click("ChangeUserNameButton"));
+            Assert.True(session.RunUntil(Shown<ChangeUserNameView>, 2f));
+            var field = UnityEngine.Object.FindObjectsOfType<InputField>().Single(f => f.gameObject.name == "UserNameInput");
+            foreach (var refused in new[] { "ab", "Twelve chars" })
+            {
+                Assert.Null(session.Type("UserNameInput", refused));
+                Assert.Null(session.Click("ChangeNameOkButton"));
+                Assert.Equal(before, field.text);
+                Assert.Equal(before, Users.UserData.userName);
+            }
+
+            Assert.Null(session.Type("UserNameInput", "Tessa"));
+            Assert.Null(session.Click("ChangeNameOkButton"));
+            Assert.True(session.RunUntil(() => Count(log, "/user/updateUserName") == 1, 5f));
+            Assert.Equal(1, Count(log, "/user/updateUserName"));
+            Assert.Equal("Tessa", Board("/ranking/getGeneralLeaderboard").Single(r => r.userId == Users.UserData.userId).userName);
+            List<Ranking> kept = null;
+            Play.Resolve<RankingManager>().GetGlobalRanking((type, loaded, l) => kept = l);
+            Assert.Equal("Tessa", kept.Single(r => r.userId == Users.UserData.userId).userName);
+            session.Wait(1f);
+            Assert.Contains("text UserName: Tessa", ScreenView.Render());
+            Assert.False(Shown<ChangeUserNameView>());
+        }
+
+        [Fact]
+        public void Deleting_the_account_reaches_the_server_and_wipes_the_device()
+        {
+            var log = ServerLog();
+            var session = Play.StartAtMainMenu();
+            Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
+            var id = Users.UserData.userId;
+            Zenject.ProjectContext.Instance.Container.Inject(new GameObject("DebugHelper").AddComponent<DebugHelperController>());
+
+            SRDebugger.SROptions.Current.DeleteUser();
+            Assert.True(session.RunUntil(() => !ObscuredPrefs.HasKey("USER_DATA"), 5f));
+            lock (log) Assert.Contains("/user/deleteByUserId -> 200 userId=" + id, log);
+            Assert.False(Users.IsUserLoggedIn());
+            Assert.False(Post("/user/checkUserExist", new Dictionary<string, string> { { "deviceUniqueId", SystemInfo.deviceUniqueIdentifier } }).ContainsKey("id"));
         }
     }
 }

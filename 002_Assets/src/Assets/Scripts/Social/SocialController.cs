@@ -419,9 +419,11 @@ namespace Assets.Scripts.Social
         {
             OnFacebookLoginStart.SafeInvoke();
             CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, "LoginWithFacebook", "SocialController");
-            // A local function is used so the same delegate can be removed after it runs;
-            // concurrent calls each add their own handler.
-            _lorlaNia.LoggedInCompleted += LoginHandler;
+            // A local function is used so the same delegate can be removed after it runs; a
+            // handler left by a login that never answered (cancelled) is removed first.
+            _lorlaNia.LoggedInCompleted -= _actionToInvokeAfterFbLogin;
+            _actionToInvokeAfterFbLogin = LoginHandler;
+            _lorlaNia.LoggedInCompleted += _actionToInvokeAfterFbLogin;
             if (!IsLoggedIn || AccessToken == null)
             {
                 _lorlaNia.LogIn();
