@@ -213,6 +213,7 @@ namespace Tests
             lock (log) Assert.Contains(log, l => l.StartsWith("/user/facebookOverride -> 200") && l.Contains("facebookUserId=" + FacebookId));
             Assert.Equal(FacebookId, Users.UserData.facebookUserId);
             Assert.Equal(3, Play.Resolve<SocialController>().FacebookFriendsWhoPlayGameList.Count);
+            Assert.True(session.RunUntil(() => Play.Resolve<FacebookFriendsAvatarController>().GetUserAvatar("100000000000002") != FacebookFriendsAvatarController.DefaultAvatarIcon, 2f));
             Assert.True(GameObject.Find("Canvas").transform.Find("UI/UpperView/Profile/ProfileBannerHolder/ProfileBanner/Mask/AvatarHolder/AvatarMask/Avatar").gameObject.activeSelf);
             Assert.Null(Session.FindButton("FacebookLoginButton"));
             Assert.True(Shown<ChangeUserNameView>());

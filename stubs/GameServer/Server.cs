@@ -12,6 +12,7 @@
 //   Server failure: HTTP 500 {"errorCode":-1,"message":...}.
 //   So: IsSuccessful = status 200; HasServerError = no response or status >= 500;
 //   GetErrorCode = body "errorCode" when present, else 0 for 200 and -1 for no response / unparsable body.
+// Also GET /avatar/<id>.png: a 1x1 PNG, the picture the sign-in stand-in gives its test users (no outside host is reachable).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -89,6 +90,12 @@ namespace GameServer
                             headers[line.Substring(0, colon).Trim()] = line.Substring(colon + 1).Trim();
                     }
 
+                    if (path.StartsWith("/avatar/", StringComparison.Ordinal))
+                    {
+                        Write(stream, 200, AvatarPng, "image/png");
+                        return;
+                    }
+
                     if (headers.TryGetValue("Expect", out var expect) && expect.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
                         stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"));
 
@@ -146,11 +153,15 @@ namespace GameServer
                 : Array.Empty<byte>();
         }
 
-        static void Write(Stream stream, int status, string json)
+        static readonly byte[] AvatarPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+
+        static void Write(Stream stream, int status, string json) =>
+            Write(stream, status, Encoding.UTF8.GetBytes(json), "application/json; charset=utf-8");
+
+        static void Write(Stream stream, int status, byte[] body, string contentType)
         {
             string reason = status switch { 200 => "OK", 400 => "Bad Request", 404 => "Not Found", _ => "Internal Server Error" };
-            byte[] body = Encoding.UTF8.GetBytes(json);
-            string head = $"HTTP/1.1 {status} {reason}\r\nContent-Type: application/json; charset=utf-8\r\n" +
+            string head = $"HTTP/1.1 {status} {reason}\r\nContent-Type: {contentType}\r\n" +
                           $"Content-Length: {body.Length}\r\nConnection: close\r\n\r\n";
             stream.Write(Encoding.ASCII.GetBytes(head));
             stream.Write(body);

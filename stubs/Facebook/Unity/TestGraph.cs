@@ -1,5 +1,6 @@
 // Stand-in for the Facebook Graph API: answers the game's queries from the stand-in's own test account
-// (a test user, three friends who play, two who do not).
+// (a test user, three friends who play, two who do not). Pictures are fetched from the game server stand-in
+// (GAME_SERVER_URL) when one is running, as no outside host is reachable.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,7 +108,7 @@ namespace Facebook.Unity
         {
             { "data", new Dictionary<string, object>
                 {
-                    { "url", "https://graph.example.test/" + id + "/picture.png" },
+                    { "url", Environment.GetEnvironmentVariable("GAME_SERVER_URL") is string server ? server + "/avatar/" + id + ".png" : "https://graph.example.test/" + id + "/picture.png" },
                     { "is_silhouette", false },
                     { "width", 50 },
                     { "height", 50 },
