@@ -58,13 +58,6 @@ namespace Tests
 
         private static int Count(List<string> log, string path) { lock (log) return log.Count(l => l.StartsWith(path + " -> 200")); }
 
-        /// <summary>GameController's events are static: drop the listeners of the sessions that ran before in this process.</summary>
-        private static void ForgetEarlierSessions()
-        {
-            foreach (var name in new[] { "GameStarted", "GameRestart", "GameOver" })
-                typeof(GameController).GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
-        }
-
         private static Session StartKnownDevice(int highScore, int stars, Action setup = null)
         {
             var session = Play.StartAtMainMenu(() =>
@@ -127,7 +120,7 @@ namespace Tests
         public void Game_over_restart_and_the_way_home_each_sync_the_profile_with_the_token()
         {
             var log = ServerLog();
-            var session = Play.StartGame(ForgetEarlierSessions);
+            var session = Play.StartGame();
             Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
             Play.Resolve<GameData>().ClassicScore.Value = 1234;
 
@@ -150,7 +143,7 @@ namespace Tests
             var tag = Guid.NewGuid().ToString("N").Substring(0, 4);
             Seed(Guid.NewGuid().ToString("N"), "Ann" + tag, 900000, 5);
             Seed(Guid.NewGuid().ToString("N"), "Bob" + tag, 400000, 5);
-            var session = Play.StartGame(() => { Seed(SystemInfo.deviceUniqueIdentifier, "Me" + tag, 500000, 5); ForgetEarlierSessions(); });
+            var session = Play.StartGame(() => Seed(SystemInfo.deviceUniqueIdentifier, "Me" + tag, 500000, 5));
             Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
 
             Lose(session);
@@ -223,7 +216,7 @@ namespace Tests
         [Fact]
         public void Facebook_login_from_game_over_hides_its_button_and_offers_the_name()
         {
-            var session = Play.StartGame(ForgetEarlierSessions);
+            var session = Play.StartGame();
             Lose(session);
 
             Assert.Null(session.Click("FacebookButton"));
