@@ -437,8 +437,8 @@ namespace Assets.Scripts.Game.Controllers
                 {
                     _gameData.LevelNo.Value = savableLevelState.Level;
                     _gameData.Difficulty = savableLevelState.Difficulty;
-                    _gameData.GameMode.Value = savableLevelState.GameMode;
                     _gameData.ClassicScore.Value = savableLevelState.Score;
+                    _gameData.GameMode.Value = savableLevelState.GameMode;
                     _levelManager.GridSpaceTraveled = savableLevelState.GridSpaceTraveled;
                     _levelManager.CurrentDeathHeight = savableLevelState.DeathHeight;
 #pragma warning disable 612

@@ -436,7 +436,7 @@ namespace Assets.Scripts.Game.Models.Levels
 				if (!_paused.Remove(source)) return;
 			}
 			// Raised only when the overall paused state actually flips.
-			if (wasPaused != b)
+			if (wasPaused != Paused)
 			{
 				OnPauseChanged.SafeInvoke(b);
 			}

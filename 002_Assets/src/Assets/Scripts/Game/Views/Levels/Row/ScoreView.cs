@@ -86,7 +86,8 @@ namespace Assets.Scripts.Game.Views.Levels.Row
 					.Append(textMesh.transform.DOScale(Vector3.one * 2f, ScaleInDuration).SetEase(Ease.OutElastic).SetDelay(Delay + FadeDuration * i).SetEase(Ease.OutElastic, 1f, 0f)
 						.OnStart(() => { textMesh.alpha = 1f; }))
 					.Append(textMesh.transform.DOScale(Vector3.one, FadeDuration))
-					.Append(textMesh.DOFade(0f, FadeDuration));
+					.Append(textMesh.DOFade(0f, FadeDuration))
+					.OnComplete(() => { _poolManager.Recycle(textMesh.gameObject); });
 				textSequence.SetUpdate(true);
 				i++;
 			}
@@ -145,6 +146,7 @@ namespace Assets.Scripts.Game.Views.Levels.Row
 				
 			DOTween.Sequence().Append(movementTween)
 				.Append(textMesh.DOFade(0f, FadeDuration))
+				.OnComplete(() => { _poolManager.Recycle(textMesh.gameObject); })
 				.SetUpdate(true);
 		}
 	}
