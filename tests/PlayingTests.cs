@@ -91,10 +91,21 @@ namespace Tests
             var session = Play.StartGame();
             var level = Play.Level;
             var gameData = Play.Resolve<GameData>();
-            NewFaller("#######", "#######", "#......");
             var cleared = new List<RowsClearedInfo>();
             level.OnRowsCleared += cleared.Add;
+            // A piece that clears the whole board shows the all-clear text.
+            var text = session.Find<Assets.Scripts.Game.Views.Levels.StandardLevelView>();
+            NewFaller("#######");
+            Assert.True(session.RunUntil(() => text.RowWipeTextAnimator.AnimationState.GetCurrent(0)?.Animation.Name == text.RowWipeTextAnimations[4], 15f));
+            Assert.True(session.RunUntil(() => !level.PostRound && level.Faller.Blocks.Count > 0, 10f));
+            gameData.ClassicScore.Value = 0;
+            cleared.Clear();
+
+            NewFaller("#######", "#######", "#......");
             Assert.True(session.RunUntil(() => cleared.Count > 0, 15f));
+            // Two cleared rows wipe from both ends: the lower row's ends mirrored, the upper's as they are.
+            string Wipe(int x, int y) => level.Grid[x, y].GetComponentInChildren<SkeletonAnimation>().AnimationState.GetCurrent(0).Animation.Name;
+            Assert.Equal(new[] { "WipeRight", "WipeLeft", "WipeLeft", "WipeRight" }, new[] { Wipe(0, 0), Wipe(6, 0), Wipe(0, 1), Wipe(6, 1) });
             var rowPoints = GameRules.CalculateRowPoints(cleared[0]);
             var points = rowPoints.Sum();
             Assert.Equal(new[] { 1, 0 }, cleared[0].Rows.Select(r => r.Y));

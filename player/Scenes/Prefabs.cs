@@ -31,6 +31,8 @@ namespace Player
             view.PopAnimations = new[] { "Pop1", "Pop2" };
             view.WipeAnimationMids = new[] { "WipeMid1", "WipeMid2" };
             view.WipeAnimationSides = new[] { "WipeSide1", "WipeSide2", "WipeSide3" };
+            view.WipeAnimationLeft = "WipeLeft";
+            view.WipeAnimationRight = "WipeRight";
             Obj("Skeleton", block.transform, typeof(SkeletonAnimation), typeof(SpineColorSetter));
             var particles = Obj("Particles", block.transform, typeof(SpineBlockParticlesPlayer)).GetComponent<SpineBlockParticlesPlayer>();
             particles.StationaryAnimations = new[] { "Stationary" };

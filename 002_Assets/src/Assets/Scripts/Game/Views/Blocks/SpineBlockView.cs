@@ -343,7 +343,7 @@ namespace Assets.Scripts.Game.Views.Blocks {
                 } else {
                     switch (x) {
                         case 0:
-                            animation = WipeAnimationRight;
+                            animation = WipeAnimationLeft;
                             selector = 2;
                             break;
                         case 1:

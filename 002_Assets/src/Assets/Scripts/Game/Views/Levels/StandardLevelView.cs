@@ -102,11 +102,12 @@ namespace Assets.Scripts.Game.Views.Levels
                 var textNo = -1;
 
                 var isAllClear = true;
-                // The board counts as all clear only if every row is complete and no hard block
-                // still has durability left; the loops stop at the first failure.
+                // The board counts as all clear only if every row is complete (being cleared) or
+                // empty and no hard block still has durability left; the loops stop at the first
+                // failure.
                 for (var y = 0; y < LevelManager.Grid.Dimensions.y && isAllClear; y++)
                 {
-                    if (LevelManager.Grid.RowIsIncomplete(y))
+                    if (LevelManager.Grid.RowIsIncomplete(y) && Enumerable.Range(0, LevelManager.Grid.Dimensions.x).Any(x => LevelManager.Grid[x, y].Enabled))
                     {
                         isAllClear = false;
                     }
