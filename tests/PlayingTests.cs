@@ -7,12 +7,10 @@ using Assets.Scripts.Game.Models.Bombs;
 using Assets.Scripts.Game.Models.Data;
 using Assets.Scripts.Game.Models.Levels;
 using Assets.Scripts.Game.Models.Liquids;
-using Assets.Scripts.Game.Views.Blocks;
 using Assets.Scripts.Game.Views.UI.GameUI;
 using Assets.Scripts.Game.Views.UI.MainMenu;
 using Assets.Scripts.Helpers.Audio;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Player;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
@@ -23,7 +21,7 @@ namespace Tests
     /// <summary>Playing a game as a person would: touch, drop, rows, special blocks, pause, save and continue, high score.</summary>
     public class PlayingTests
     {
-        /// <summary>Replaces the falling piece with a known one (rows bottom first, '#' a block, 'H' a hard block of 1 hit).</summary>
+        /// <summary>Replaces the falling piece with a known one (rows bottom first, '#' a block).</summary>
         private static List<Block> NewFaller(params string[] rows)
         {
             var level = Play.Level;
@@ -36,11 +34,7 @@ namespace Tests
             faller.InitializeAll(new Vector2Int(7, rows.Length));
             for (var y = 0; y < rows.Length; y++)
                 for (var x = 0; x < 7; x++)
-                {
-                    var info = faller.GetBlockInfo(new Vector2Int(x, y));
-                    info.Exists = rows[y][x] != '.';
-                    info.Durability = rows[y][x] == 'H' ? 1 : 0;
-                }
+                    faller.GetBlockInfo(new Vector2Int(x, y)).Exists = rows[y][x] == '#';
             var basis = new BlockSetData();
             basis.InitializeAll(new Vector2Int(7, 1));
             level.InitLevel(7, new LevelBlocksData { Basis = basis, Faller = faller, FallerSpawnOffset = 10 });
@@ -57,8 +51,6 @@ namespace Tests
 
         private static bool Playing(AudioClipType clip) =>
             Object.FindObjectsOfType<AudioSource>().Any(s => s.clip != null && s.clip.name == clip.ToString() && s.isPlaying);
-
-        private static bool Row(int y) => Enumerable.Range(0, 7).All(x => Play.Level.Grid[x, y].Enabled);
 
         [Fact]
         public void Touch_and_drag_draw_and_erase_and_a_refused_cell_sounds_and_shakes()
@@ -98,7 +90,7 @@ namespace Tests
             NewFaller("#######");
             Assert.True(session.RunUntil(() => text.RowWipeTextAnimator.AnimationState.GetCurrent(0)?.Animation.Name == text.RowWipeTextAnimations[4], 15f));
             Assert.True(session.RunUntil(() => !level.PostRound && level.Faller.Blocks.Count > 0, 10f));
-            gameData.ClassicScore.Value = 0;
+            var before = gameData.ClassicScore.Value;
             cleared.Clear();
 
             NewFaller("#######", "#######", "#......");
@@ -109,7 +101,7 @@ namespace Tests
             var rowPoints = GameRules.CalculateRowPoints(cleared[0]);
             var points = rowPoints.Sum();
             Assert.Equal(new[] { 1, 0 }, cleared[0].Rows.Select(r => r.Y));
-            Assert.Equal(points, gameData.ClassicScore.Value);
+            Assert.Equal(before + points, gameData.ClassicScore.Value);
             var shown = new HashSet<string>();
             Assert.True(session.RunUntil(() =>
             {
@@ -121,11 +113,26 @@ namespace Tests
             Assert.True(session.RunUntil(() => !level.PostRound && level.Faller.Blocks.Count > 0, 10f));
             Assert.True(level.Grid[0, 0].Enabled);
             Assert.False(level.Grid[0, 1].Enabled);
-            Assert.Equal(points, (long)float.Parse(Scene<ScoreDisplayView>().GetComponent<TextMeshProUGUI>().text.Replace(",", "")));
+            Assert.Equal((before + points).ToString("n0"), Scene<ScoreDisplayView>().GetComponent<TextMeshProUGUI>().text);
             // The popups go back to the pool once faded.
             session.Wait(2f);
             Assert.DoesNotContain(Object.FindObjectsOfType<TextMeshPro>(), t => t.text.StartsWith("+") && t.gameObject.activeInHierarchy);
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void Rows_cleared_at_the_spawn_height_show_the_points_of_those_below_the_pointless_top_one()
+        {
+            var session = Play.StartGame();
+            var level = Play.Level;
+            NewFaller("#######", "#######");
+            Draw(Enumerable.Range(0, 10).Select(y => (3, y)).ToArray());
+            var cleared = new List<RowsClearedInfo>();
+            level.OnRowsCleared += cleared.Add;
+            Assert.True(session.RunUntil(() => cleared.Count > 0, 5f));
+            var rowPoints = GameRules.CalculateRowPoints(cleared[0]);
+            Assert.Equal(0, rowPoints[0]);
+            Assert.True(session.RunUntil(() => Object.FindObjectsOfType<TextMeshPro>().Any(t => t.alpha > 0 && t.text == "+" + rowPoints[1]), 1f));
         }
 
         [Fact]
@@ -152,7 +159,9 @@ namespace Tests
             var session = Play.StartGame();
             var level = Play.Level;
             var gameData = Play.Resolve<GameData>();
-            var blocks = NewFaller("H######");
+            var blocks = NewFaller("#######");
+            // A hard block of 2 hit once before breaks on this clear, for the points of its start durability.
+            blocks[0].BlockExtension = new HardBlockExtension(blocks[0], 2) { Durability = { Value = 1 } };
             var liquid = Scene<Liquid>();
             var top = level.Grid[3, 11];
             top.Enabled = true;
@@ -167,7 +176,7 @@ namespace Tests
             Assert.True(session.RunUntil(() => !liquid.Active, 5f));
             Assert.True(level.Grid[3, 1].Enabled);
             Assert.True(session.RunUntil(() => cleared.Count > 0 && !level.PostRound, 10f));
-            Assert.Equal(GameRules.CalculateRowPoints(cleared[0]).Sum() + GameRules.CalculateHardBlockPoints(1), gameData.ClassicScore.Value);
+            Assert.Equal(GameRules.CalculateRowPoints(cleared[0]).Sum() + GameRules.CalculateHardBlockPoints(2), gameData.ClassicScore.Value);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -183,7 +192,7 @@ namespace Tests
             Assert.True(session.RunUntil(() => level.PostRound, 15f));
             Assert.True(session.RunUntil(() => !level.PostRound && level.Faller.Blocks.Count > 0, 10f));
             Assert.False(bomb.gameObject.activeSelf);
-            Assert.DoesNotContain(Enumerable.Range(0, GameRules.BombWipedRowAmount), y => Enumerable.Range(0, 7).Any(x => level.Grid[x, y].Enabled && level.Grid[x, y].Type != BlockType.Faller));
+            Assert.DoesNotContain(Enumerable.Range(0, GameRules.BombWipedRowAmount), y => Enumerable.Range(0, 7).Any(x => level.Grid[x, y].Enabled));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -224,7 +233,7 @@ namespace Tests
             Assert.Null(session.Tap(4, 0));
             Assert.True(session.RunUntil(() => !level.Paused && !level.Grid[0, 0].Enabled, 5f));
             Assert.True(UnityEngine.Advertisements.Advertisement.Shows.Count > shows);
-            Assert.DoesNotContain(Enumerable.Range(0, GameRules.IngameAdBombExplodedRowAmount), y => Row(y) || level.Grid[0, y].Enabled);
+            Assert.DoesNotContain(Enumerable.Range(0, GameRules.IngameAdBombExplodedRowAmount), y => Enumerable.Range(0, 7).Any(x => level.Grid[x, y].Enabled));
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -58,15 +58,16 @@ namespace Assets.Scripts.Game.Views.Levels.Row
 				return;
 			}
 
-			// rowPoints is indexed by i, which only advances for rows that show text, so rows
-			// worth zero points shift later rows onto earlier entries.
+			// rowPoints follows the rows' order; i only advances for rows that show text, and
+			// staggers their pop-ins.
 			int[] rowPoints = GameRules.CalculateRowPoints(rowsClearedInfo);
 
 			int i = 0;
+			int rowIndex = 0;
 			foreach (RowInfo row in rowsClearedInfo.Rows)
 			{
 				TextMeshPro textMesh;
-				int points = rowPoints[i];
+				int points = rowPoints[rowIndex++];
 				if (points == 0)
 				{
 					continue;
