@@ -315,6 +315,10 @@ namespace Tests
             Assert.Null(session.Click("MainMenuButton"));
             Assert.True(session.RunUntil(() => session.ActiveScene == "MainMenu", 10f));
             session.Wait(1f);
+            // A new game starts at the first difficulty (2-high pieces, no hard blocks) whatever the save's stars.
+            var save = Play.Resolve<SavableLevelStateData>();
+            save.SavableLevelState.StarCount = 60;
+            save.Save();
             Assert.Null(session.Click("PlayButton"));
             Assert.Null(session.Click("NewGameButton"));
             Assert.True(session.RunUntil(() => session.ActiveScene == "Game" && Play.Level != null && Play.Level.Faller != null && Play.Level.Faller.Blocks.Count > 0, 10f));
@@ -322,6 +326,8 @@ namespace Tests
             Assert.Equal(0, gameData.ClassicScore.Value);
             Assert.Equal(0, gameData.StarCount.Value);
             Assert.False(Play.Level.Grid[0, 0].Enabled);
+            Assert.True(Play.Level.Faller.Blocks.Select(b => b.Coordinate.y).Distinct().Count() <= 2);
+            Assert.DoesNotContain(Play.Level.Faller.Blocks, b => b.Block.BlockExtension is HardBlockExtension);
             Assert.Empty(EngineLoop.Exceptions);
         }
 

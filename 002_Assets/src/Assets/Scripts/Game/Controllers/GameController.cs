@@ -304,6 +304,9 @@ namespace Assets.Scripts.Game.Controllers
             // The mode is read before StartGame because loading the save overwrites GameMode with
             // the saved mode.
             bool isLoad = _gameData.GameMode.Value == GameMode.LoadLast;
+            // A new game's first level is picked from no stars, not from an old save's.
+            if (!isLoad)
+                _gameData.StarCount.Value = 0;
             StartGame();
 
             // Only a new game clears continues and stars and raises GameStarted. A loaded game
@@ -312,7 +315,6 @@ namespace Assets.Scripts.Game.Controllers
             {
                 Debug.Log("Reseting ContinuesSpent Count");
                 _gameData.ContinuesSpent.Value = 0;
-                _gameData.StarCount.Value = 0;
                 GameStarted.SafeInvoke();
             }
             else
