@@ -39,6 +39,8 @@ namespace Player
             foreach (var (go, text) in texts) sb.AppendLine($"text {go.name}: {text.Replace("\n", " ")}");
             var popups = Object.FindObjectsOfType<Popup>().Select(p => p.GetType().Name).ToList();
             sb.AppendLine("popups: " + (popups.Any() ? string.Join(", ", popups) : "none"));
+            var banner = Object.FindObjectOfType<Assets.Scripts.Game.Views.UI.GameUI.HighScoreNotificationView>();
+            if (banner != null && banner.transform.GetChild(0).gameObject.activeSelf) sb.AppendLine("banner: new high score");
             var buttons = Object.FindObjectsOfType<Button>()
                 .Select(b => b.gameObject.name + (b.IsInteractable() ? "" : " (off)")).Distinct();
             sb.AppendLine("buttons: " + string.Join(", ", buttons));

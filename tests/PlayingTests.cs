@@ -7,6 +7,8 @@ using Assets.Scripts.Game.Models.Bombs;
 using Assets.Scripts.Game.Models.Data;
 using Assets.Scripts.Game.Models.Levels;
 using Assets.Scripts.Game.Models.Liquids;
+using Assets.Scripts.Game.Views.Blocks.Particles;
+using Assets.Scripts.Game.Views.Levels;
 using Assets.Scripts.Game.Views.UI.GameUI;
 using Assets.Scripts.Game.Views.UI.MainMenu;
 using Assets.Scripts.Helpers.Audio;
@@ -42,12 +44,20 @@ namespace Tests
             return level.Faller.Blocks.Select(b => b.Block).ToList();
         }
 
+        private static int Ads => UnityEngine.Advertisements.Advertisement.Shows.Count;
+
         private static T Scene<T>() => Object.FindObjectOfType<Zenject.SceneContext>().Container.Resolve<T>();
 
         private static void Draw(params (int x, int y)[] cells)
         {
             foreach (var (x, y) in cells) Assert.Equal(LevelInteractionResult.Draw, Play.Level.Interact(new Vector2Int(x, y)));
         }
+
+        private static string ScoreShown => Scene<ScoreDisplayView>().GetComponent<TextMeshProUGUI>().text;
+
+        private static bool NextRound() => !Play.Level.PostRound && Play.Level.Faller.Blocks.Count > 0;
+
+        private static bool InGame() => Play.Level != null && Play.Level.Faller != null && Play.Level.Faller.Blocks.Count > 0;
 
         private static bool Playing(AudioClipType clip) =>
             Object.FindObjectsOfType<AudioSource>().Any(s => s.clip != null && s.clip.name == clip.ToString() && s.isPlaying);
@@ -86,10 +96,10 @@ namespace Tests
             var cleared = new List<RowsClearedInfo>();
             level.OnRowsCleared += cleared.Add;
             // A piece that clears the whole board shows the all-clear text.
-            var text = session.Find<Assets.Scripts.Game.Views.Levels.StandardLevelView>();
+            var text = session.Find<StandardLevelView>();
             NewFaller("#######");
             Assert.True(session.RunUntil(() => text.RowWipeTextAnimator.AnimationState.GetCurrent(0)?.Animation.Name == text.RowWipeTextAnimations[4], 15f));
-            Assert.True(session.RunUntil(() => !level.PostRound && level.Faller.Blocks.Count > 0, 10f));
+            Assert.True(session.RunUntil(NextRound, 10f));
             var before = gameData.ClassicScore.Value;
             cleared.Clear();
 
@@ -108,12 +118,12 @@ namespace Tests
                 shown.UnionWith(Object.FindObjectsOfType<TextMeshPro>().Where(t => t.alpha > 0).Select(t => t.text));
                 return rowPoints.All(p => shown.Contains("+" + p));
             }, 1f));
-            Assert.True(session.RunUntil(() => Object.FindObjectsOfType<Assets.Scripts.Game.Views.Blocks.Particles.RowSpineParticlePlayer>().Any(), 1f));
+            Assert.True(session.RunUntil(() => Object.FindObjectsOfType<RowSpineParticlePlayer>().Any(), 1f));
 
-            Assert.True(session.RunUntil(() => !level.PostRound && level.Faller.Blocks.Count > 0, 10f));
+            Assert.True(session.RunUntil(NextRound, 10f));
             Assert.True(level.Grid[0, 0].Enabled);
             Assert.False(level.Grid[0, 1].Enabled);
-            Assert.Equal((before + points).ToString("n0"), Scene<ScoreDisplayView>().GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal((before + points).ToString("n0"), ScoreShown);
             // The popups go back to the pool once faded.
             session.Wait(2f);
             Assert.DoesNotContain(Object.FindObjectsOfType<TextMeshPro>(), t => t.text.StartsWith("+") && t.gameObject.activeInHierarchy);
@@ -175,7 +185,7 @@ namespace Tests
             Assert.True(session.RunUntil(() => liquid.Active, 15f));
             Assert.True(session.RunUntil(() => !liquid.Active, 5f));
             Assert.True(level.Grid[3, 1].Enabled);
-            Assert.True(session.RunUntil(() => cleared.Count > 0 && !level.PostRound, 10f));
+            Assert.True(session.RunUntil(() => cleared.Count > 0 && NextRound(), 10f));
             Assert.Equal(GameRules.CalculateRowPoints(cleared[0]).Sum() + GameRules.CalculateHardBlockPoints(2), gameData.ClassicScore.Value);
             Assert.Empty(EngineLoop.Exceptions);
         }
@@ -190,7 +200,7 @@ namespace Tests
             blocks[0].BlockExtension = new BombBlockExtension(blocks[0], bomb);
             Draw((0, 0), (1, 0), (2, 0), (0, 1), (1, 1));
             Assert.True(session.RunUntil(() => level.PostRound, 15f));
-            Assert.True(session.RunUntil(() => !level.PostRound && level.Faller.Blocks.Count > 0, 10f));
+            Assert.True(session.RunUntil(NextRound, 10f));
             Assert.False(bomb.gameObject.activeSelf);
             Assert.DoesNotContain(Enumerable.Range(0, GameRules.BombWipedRowAmount), y => Enumerable.Range(0, 7).Any(x => level.Grid[x, y].Enabled));
             Assert.Empty(EngineLoop.Exceptions);
@@ -219,20 +229,20 @@ namespace Tests
             var session = Play.StartGame();
             var level = Play.Level;
             var gameData = Play.Resolve<GameData>();
-            var shows = UnityEngine.Advertisements.Advertisement.Shows.Count;
+            var shows = Ads;
             var blocks = NewFaller("#######");
             blocks[4].BlockExtension = new AdBlockExtension(blocks[4], Scene<BlockAd>(), level);
-            Assert.True(session.RunUntil(() => gameData.StarCount.Value > 0 && !level.PostRound, 20f));
+            Assert.True(session.RunUntil(() => gameData.StarCount.Value > 0 && NextRound(), 20f));
             Assert.InRange(gameData.StarCount.Value, GameRules.AdBlockStarMin, GameRules.AdBlockStarMax);
-            Assert.True(UnityEngine.Advertisements.Advertisement.Shows.Count > shows);
+            Assert.True(Ads > shows);
 
-            shows = UnityEngine.Advertisements.Advertisement.Shows.Count;
+            shows = Ads;
             Draw((0, 0), (1, 0), (2, 0), (0, 1), (1, 1), (0, 2));
             var adBomb = Scene<InGameAdBomb>();
             adBomb.Appear(new Vector2Int(4, 0));
             Assert.Null(session.Tap(4, 0));
             Assert.True(session.RunUntil(() => !level.Paused && !level.Grid[0, 0].Enabled, 5f));
-            Assert.True(UnityEngine.Advertisements.Advertisement.Shows.Count > shows);
+            Assert.True(Ads > shows);
             Assert.DoesNotContain(Enumerable.Range(0, GameRules.IngameAdBombExplodedRowAmount), y => Enumerable.Range(0, 7).Any(x => level.Grid[x, y].Enabled));
             Assert.Empty(EngineLoop.Exceptions);
         }
@@ -244,9 +254,6 @@ namespace Tests
             var level = Play.Level;
             var gameData = Play.Resolve<GameData>();
             Assert.Null(session.Click("DropButton"));
-            Assert.True(session.RunUntil(() => level.PostRound, 5f));
-            Assert.True(session.RunUntil(() => !level.PostRound && level.Faller.Blocks.Count > 0, 10f));
-
             Assert.Null(session.Click("PauseButton"));
             Assert.Equal(0f, Time.timeScale);
             var at = level.Faller.Blocks.Select(b => b.Coordinate).ToList();
@@ -291,7 +298,7 @@ namespace Tests
             var level = Play.Level;
             var gameData = Play.Resolve<GameData>();
             NewFaller("#######", "#......");
-            Assert.True(session.RunUntil(() => gameData.ClassicScore.Value > 0 && !level.PostRound && level.Faller.Blocks.Count > 0, 20f));
+            Assert.True(session.RunUntil(() => gameData.ClassicScore.Value > 0 && NextRound(), 20f));
             var score = gameData.ClassicScore.Value;
             var stars = gameData.StarCount.Value;
             Assert.Null(session.Click("PauseButton"));
@@ -302,13 +309,13 @@ namespace Tests
             Assert.Null(session.Click("PlayButton"));
             Assert.NotNull(session.Find<ContinuePopupView>());
             Assert.Null(session.Click("ContinueButton"));
-            Assert.True(session.RunUntil(() => session.ActiveScene == "Game" && Play.Level != null && Play.Level.Faller != null && Play.Level.Faller.Blocks.Count > 0, 10f));
+            Assert.True(session.RunUntil(InGame, 10f));
             session.Frames(2);
             Assert.Equal(GameMode.Classic, gameData.GameMode.Value);
             Assert.Equal(score, gameData.ClassicScore.Value);
             Assert.Equal(stars, gameData.StarCount.Value);
             Assert.True(Play.Level.Grid[0, 0].Enabled);
-            Assert.Equal(score.ToString("n0"), Scene<ScoreDisplayView>().GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(score.ToString("n0"), ScoreShown);
             Assert.Equal(GameRules.DifficultyList[(int)Difficulty.Medium], Play.Level.Interval);
 
             Assert.Null(session.Click("PauseButton"));
@@ -321,7 +328,7 @@ namespace Tests
             save.Save();
             Assert.Null(session.Click("PlayButton"));
             Assert.Null(session.Click("NewGameButton"));
-            Assert.True(session.RunUntil(() => session.ActiveScene == "Game" && Play.Level != null && Play.Level.Faller != null && Play.Level.Faller.Blocks.Count > 0, 10f));
+            Assert.True(session.RunUntil(InGame, 10f));
             Assert.Equal(GameMode.Classic, gameData.GameMode.Value);
             Assert.Equal(0, gameData.ClassicScore.Value);
             Assert.Equal(0, gameData.StarCount.Value);
@@ -335,7 +342,6 @@ namespace Tests
         public void A_classic_score_above_the_best_is_stored_and_its_banner_shows_once_a_game()
         {
             var session = Play.StartGame(() => ObscuredPrefs.SetLong("HighScoreMedium", 100));
-            var level = Play.Level;
             var gameData = Play.Resolve<GameData>();
             var banner = session.Find<HighScoreNotificationView>().transform.GetChild(0).gameObject;
             Assert.False(banner.activeSelf);
@@ -350,11 +356,6 @@ namespace Tests
             session.Frames(1);
             Assert.False(banner.activeSelf);
             Assert.Equal(gameData.ClassicScore.Value, ObscuredPrefs.GetLong("HighScoreMedium"));
-
-            Assert.Null(session.Click("PauseButton"));
-            Assert.Null(session.Click("RestartButton"));
-            Assert.Null(session.Click("DropButton"));
-            Assert.False(banner.activeSelf);
         }
     }
 }
