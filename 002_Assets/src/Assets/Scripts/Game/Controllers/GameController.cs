@@ -309,8 +309,8 @@ namespace Assets.Scripts.Game.Controllers
                 _gameData.StarCount.Value = 0;
             StartGame();
 
-            // Only a new game clears continues and stars and raises GameStarted. A loaded game
-            // keeps its saved counts and resets the ad timers instead.
+            // Only a new game clears continues (and, above, stars) and raises GameStarted. A loaded
+            // game keeps its saved counts and resets the ad timers instead.
             if (!isLoad)
             {
                 Debug.Log("Reseting ContinuesSpent Count");
