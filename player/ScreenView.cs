@@ -41,6 +41,8 @@ namespace Player
             if (toggles.Any()) sb.AppendLine("toggles: " + string.Join(", ", toggles));
             var popups = Object.FindObjectsOfType<Popup>().Select(p => p.GetType().Name).ToList();
             sb.AppendLine("popups: " + (popups.Any() ? string.Join(", ", popups) : "none"));
+            var banner = Object.FindObjectOfType<Assets.Scripts.Game.Views.UI.GameUI.HighScoreNotificationView>();
+            if (banner != null && banner.transform.GetChild(0).gameObject.activeSelf) sb.AppendLine("banner: new high score");
             var buttons = Object.FindObjectsOfType<Button>()
                 .Select(b => b.gameObject.name + (b.IsInteractable() ? "" : " (off)")).Distinct();
             sb.AppendLine("buttons: " + string.Join(", ", buttons));

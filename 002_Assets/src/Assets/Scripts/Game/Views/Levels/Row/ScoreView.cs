@@ -58,15 +58,16 @@ namespace Assets.Scripts.Game.Views.Levels.Row
 				return;
 			}
 
-			// rowPoints is indexed by i, which only advances for rows that show text, so rows
-			// worth zero points shift later rows onto earlier entries.
+			// rowPoints follows the rows' order; i only advances for rows that show text, and
+			// staggers their pop-ins.
 			int[] rowPoints = GameRules.CalculateRowPoints(rowsClearedInfo);
 
 			int i = 0;
+			int rowIndex = 0;
 			foreach (RowInfo row in rowsClearedInfo.Rows)
 			{
 				TextMeshPro textMesh;
-				int points = rowPoints[i];
+				int points = rowPoints[rowIndex++];
 				if (points == 0)
 				{
 					continue;
@@ -86,7 +87,8 @@ namespace Assets.Scripts.Game.Views.Levels.Row
 					.Append(textMesh.transform.DOScale(Vector3.one * 2f, ScaleInDuration).SetEase(Ease.OutElastic).SetDelay(Delay + FadeDuration * i).SetEase(Ease.OutElastic, 1f, 0f)
 						.OnStart(() => { textMesh.alpha = 1f; }))
 					.Append(textMesh.transform.DOScale(Vector3.one, FadeDuration))
-					.Append(textMesh.DOFade(0f, FadeDuration));
+					.Append(textMesh.DOFade(0f, FadeDuration))
+					.OnComplete(() => { _poolManager.Recycle(textMesh.gameObject); });
 				textSequence.SetUpdate(true);
 				i++;
 			}
@@ -145,6 +147,7 @@ namespace Assets.Scripts.Game.Views.Levels.Row
 				
 			DOTween.Sequence().Append(movementTween)
 				.Append(textMesh.DOFade(0f, FadeDuration))
+				.OnComplete(() => { _poolManager.Recycle(textMesh.gameObject); })
 				.SetUpdate(true);
 		}
 	}
