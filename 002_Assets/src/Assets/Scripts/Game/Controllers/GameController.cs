@@ -304,15 +304,17 @@ namespace Assets.Scripts.Game.Controllers
             // The mode is read before StartGame because loading the save overwrites GameMode with
             // the saved mode.
             bool isLoad = _gameData.GameMode.Value == GameMode.LoadLast;
+            // A new game's first level is picked from no stars, not from an old save's.
+            if (!isLoad)
+                _gameData.StarCount.Value = 0;
             StartGame();
 
-            // Only a new game clears continues and stars and raises GameStarted. A loaded game
-            // keeps its saved counts and resets the ad timers instead.
+            // Only a new game clears continues (and, above, stars) and raises GameStarted. A loaded
+            // game keeps its saved counts and resets the ad timers instead.
             if (!isLoad)
             {
                 Debug.Log("Reseting ContinuesSpent Count");
                 _gameData.ContinuesSpent.Value = 0;
-                _gameData.StarCount.Value = 0;
                 GameStarted.SafeInvoke();
             }
             else
@@ -437,8 +439,8 @@ namespace Assets.Scripts.Game.Controllers
                 {
                     _gameData.LevelNo.Value = savableLevelState.Level;
                     _gameData.Difficulty = savableLevelState.Difficulty;
-                    _gameData.GameMode.Value = savableLevelState.GameMode;
                     _gameData.ClassicScore.Value = savableLevelState.Score;
+                    _gameData.GameMode.Value = savableLevelState.GameMode;
                     _levelManager.GridSpaceTraveled = savableLevelState.GridSpaceTraveled;
                     _levelManager.CurrentDeathHeight = savableLevelState.DeathHeight;
 #pragma warning disable 612
