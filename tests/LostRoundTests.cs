@@ -16,20 +16,16 @@ using Zenject;
 namespace Tests
 {
     /// <summary>A lost round: the continue by rewarded video, the game over screen, the replay with its interstitial, the banner and the ad pacing.</summary>
-    public class LostRoundTests : IDisposable
+    public class LostRoundTests
     {
         private int _gameOvers, _restarts;
 
-        public LostRoundTests()
+        /// <summary>Counts GameOver and GameRestart from here on (a new run drops the listeners of the one before).</summary>
+        private Session Counted(Session session)
         {
             GameController.GameOver += CountGameOver;
             GameController.GameRestart += CountRestart;
-        }
-
-        public void Dispose()
-        {
-            GameController.GameOver -= CountGameOver;
-            GameController.GameRestart -= CountRestart;
+            return session;
         }
 
         private void CountGameOver() => _gameOvers++;
@@ -80,7 +76,7 @@ namespace Tests
         [Fact]
         public void Watching_the_video_drops_the_8_row_bomb_and_play_goes_on()
         {
-            var session = Play.StartGame();
+            var session = Counted(Play.StartGame());
             var popup = Scene<WatchAdPopup>();
             Lose(session);
             Assert.True(session.RunUntil(() => popup.gameObject.activeSelf, 10f));
@@ -105,7 +101,7 @@ namespace Tests
         [Fact]
         public void The_countdown_ends_the_game_once_and_offline_the_notice_comes_first_and_only_once()
         {
-            var session = Play.StartGame();
+            var session = Counted(Play.StartGame());
             var over = Scene<GameOverView>();
             Lose(session);
             Assert.True(session.RunUntil(() => Scene<WatchAdPopup>().gameObject.activeSelf, 10f));
@@ -114,7 +110,7 @@ namespace Tests
             Assert.True(session.RunUntil(() => over.gameObject.activeSelf, 5f));
             Assert.Equal(1, _gameOvers);
 
-            session = Play.StartGame();
+            session = Counted(Play.StartGame());
             over = Scene<GameOverView>();
             var notice = Scene<NoInternetPopupView>();
             Lose(session);
@@ -139,7 +135,7 @@ namespace Tests
         [Fact]
         public void Game_over_shows_score_best_stars_badge_and_the_players_row_celebrates_a_record_and_syncs()
         {
-            var session = Play.StartGame(() => ObscuredPrefs.SetLong(GameData.DifficultyHighScorePrefPrefix + Difficulty.Medium, 50));
+            var session = Counted(Play.StartGame(() => ObscuredPrefs.SetLong(GameData.DifficultyHighScorePrefPrefix + Difficulty.Medium, 50)));
             var gameData = Play.Resolve<GameData>();
             var over = Scene<GameOverView>();
             gameData.ContinuesSpent.Value = GameRules.ContinueLimit;
@@ -180,7 +176,7 @@ namespace Tests
         [Fact]
         public void Replay_from_game_over_shows_an_interstitial_unless_ads_are_bought_and_the_pause_menu_restarts_straight()
         {
-            var session = Play.StartGame();
+            var session = Counted(Play.StartGame());
             Play.Resolve<GameData>().ContinuesSpent.Value = GameRules.ContinueLimit;
             Lose(session);
             Assert.True(session.RunUntil(() => Scene<GameOverView>().gameObject.activeSelf, 10f));
@@ -196,7 +192,7 @@ namespace Tests
             Assert.Equal(2, _restarts);
             Assert.Single(Advertisement.Shows, s => s.StartsWith("InGameInterstitial"));
 
-            session = Play.StartGame();
+            session = Counted(Play.StartGame());
             BuyNoAds(session);
             Play.Resolve<GameData>().ContinuesSpent.Value = GameRules.ContinueLimit;
             Lose(session);
@@ -211,12 +207,12 @@ namespace Tests
         [Fact]
         public void The_banner_shows_and_takes_room_but_not_for_a_buyer_of_no_ads_and_hides_where_ads_are_unsupported()
         {
-            var session = Play.StartGame();
+            var session = Counted(Play.StartGame());
             var banner = (RectTransform)session.Find<BannerAdAdapterView>().transform;
             Assert.True(session.RunUntil(() => Advertisement.Shows.Contains("InGameBanner: banner shown"), 5f));
             Assert.True(banner.offsetMax.y < 0);
 
-            session = Play.StartAtMainMenu();
+            session = Counted(Play.StartAtMainMenu());
             BuyNoAds(session);
             Assert.Null(session.Click("PlayButton"));
             Assert.True(session.RunUntil(() => session.ActiveScene == "Game", 10f));
@@ -228,7 +224,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("ADS_UNSUPPORTED", "1");
             try
             {
-                session = Play.StartGame();
+                session = Counted(Play.StartGame());
                 Assert.Null(session.Click("PauseButton"));
                 Assert.Null(session.Click("MainMenuButton"));
                 Assert.True(session.RunUntil(() => session.ActiveScene == "MainMenu", 10f));
@@ -243,7 +239,7 @@ namespace Tests
         [Fact]
         public void An_ad_cell_spawns_when_its_pacing_allows_and_its_spawn_time_holds_the_next_one_back()
         {
-            var session = Play.StartGame();
+            var session = Counted(Play.StartGame());
             var adData = Play.Resolve<AdData>();
             var level = Play.Level;
             var due = PliqUtils.CurrentTime.AddSeconds(-GameRules.AdShowFrequency - 1);
@@ -266,7 +262,7 @@ namespace Tests
             Seed("First", 100000);
             var second = Seed("Second", 50000);
             var third = Seed("Third", 40000);
-            var session = Play.StartGame();
+            var session = Counted(Play.StartGame());
             var gameData = Play.Resolve<GameData>();
             var over = Scene<GameOverView>();
             var me = Play.Resolve<UserDataManager>().UserData.userId;
