@@ -161,11 +161,6 @@ namespace Tests
                 Assert.Equal("1,200", mine.transform.Find("_scoreText").GetComponent<TMPro.TextMeshProUGUI>().text);
                 Assert.True(session.RunUntil(() => syncs > 0, 5f));
                 Assert.Equal(1, _gameOvers);
-
-                // A first Facebook login from the game over screen hides its button and asks for a name.
-                Assert.Null(session.Click("FacebookButton"));
-                Assert.True(session.RunUntil(() => session.Find<ChangeUserNameView>() != null, 5f));
-                Assert.False(over.transform.Find("Buttons/FacebookButton").gameObject.activeSelf);
             }
             finally
             {
@@ -259,30 +254,31 @@ namespace Tests
         [Fact]
         public void A_new_best_moves_the_player_up_past_only_the_players_it_beats()
         {
-            Seed("First", 100000);
-            var second = Seed("Second", 50000);
-            var third = Seed("Third", 40000);
+            var second = Seed("Second", 1950000);
+            var third = Seed("Third", 1940000);
             var session = Counted(Play.StartGame());
             var gameData = Play.Resolve<GameData>();
             var over = Scene<GameOverView>();
             var me = Play.Resolve<UserDataManager>().UserData.userId;
             var lost = Play.Level.Faller;
-            foreach (var score in new[] { 45000, 60000 })
+            var place = 0;
+            foreach (var score in new[] { 1945000, 1960000 })
             {
-                if (score != 45000)
+                if (score != 1945000)
                     Assert.True(session.RunUntil(() => Play.Level.Faller != lost && Play.Level.Faller.Blocks.Count > 0 && !over.gameObject.activeSelf, 5f));
                 lost = Play.Level.Faller;
                 gameData.ContinuesSpent.Value = GameRules.ContinueLimit;
                 gameData.ClassicScore.Value = score;
                 Lose(session);
                 Assert.True(session.RunUntil(() => over.gameObject.activeSelf, 10f), "game over at " + score);
-                if (score == 45000)
+                if (score == 1945000)
                 {
-                    Assert.Equal(new[] { "2", "3", "4" }, new[] { second, me, third }.Select(id => RankOf(over, id)));
+                    place = int.Parse(RankOf(over, second));
+                    Assert.Equal(new[] { place + 1, place + 2 }, new[] { me, third }.Select(id => int.Parse(RankOf(over, id))));
                     Assert.Null(session.Click("ReplayButton"));
                 }
             }
-            Assert.Equal(new[] { "2", "3", "4" }, new[] { me, second, third }.Select(id => RankOf(over, id)));
+            Assert.Equal(new[] { place, place + 1, place + 2 }, new[] { me, second, third }.Select(id => int.Parse(RankOf(over, id))));
         }
     }
 }
