@@ -175,8 +175,11 @@ namespace Tests
             Play.Resolve<GameData>().ContinuesSpent.Value = GameRules.ContinueLimit;
             Lose(session);
             Assert.True(session.RunUntil(() => Scene<GameOverView>().gameObject.activeSelf, 10f));
+            var adData = Play.Resolve<AdData>();
+            var lastInterstitial = adData.GetLastWatchedAdTime(InGameAdTypes.InterstitialAd);
             Assert.Null(session.Click("ReplayButton"));
             Assert.Contains("InGameInterstitial: Finished", Advertisement.Shows);
+            Assert.True(adData.GetLastWatchedAdTime(InGameAdTypes.InterstitialAd) > lastInterstitial);
             Assert.Equal(1, _restarts);
             Assert.True(session.RunUntil(() => Play.Level.Faller.Blocks.Count > 0 && !Scene<GameOverView>().gameObject.activeSelf, 5f));
             Assert.Equal(0, Play.Resolve<GameData>().ContinuesSpent.Value);

@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine.Advertisements 3.x (ad service): ready after Initialize, Show completes at once
+// Stand-in for UnityEngine.Advertisements 3.x (ad service): ready after Initialize, Show completes on the next frame
 // (Finished), banners load and show at once; every show is recorded in Advertisement.Shows as "placement: result".
 // Test-only: Advertisement.TestNotReady makes every placement not ready (Show then fails, banners fail to load).
 // State is dropped when the engine is reset (EngineLoop.Reset).
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
@@ -78,7 +79,8 @@ namespace UnityEngine.Advertisements
         {
             var result = IsReady(placementId) ? ShowResult.Finished : ShowResult.Failed;
             Shows.Add(placementId + ": " + result);
-            showOptions?.resultCallback?.Invoke(result);
+            // The ad closes on the next frame, after the caller has seen it start.
+            UniRx.Observable.NextFrame().Subscribe(_ => showOptions?.resultCallback?.Invoke(result));
         }
 
         public static class Banner
