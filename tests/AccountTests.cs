@@ -56,7 +56,13 @@ namespace Tests
             return log;
         }
 
-        private static int Count(List<string> log, string path) { lock (log) return log.Count(l => l.StartsWith(path + " -> 200")); }
+        /// <summary>This run's answered requests to path (by its device or its current token: a request of an earlier run may still arrive).</summary>
+        private static int Count(List<string> log, string path)
+        {
+            var token = PliqUtils.GetServerToken();
+            bool Ours(string l) => l.Contains(SystemInfo.deviceUniqueIdentifier) || token.Length >= 8 && l.Contains("token=" + token.Substring(0, 8));
+            lock (log) return log.Count(l => l.StartsWith(path + " -> 200") && Ours(l));
+        }
 
         private static Session StartKnownDevice(int highScore, int stars, Action setup = null)
         {

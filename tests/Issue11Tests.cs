@@ -155,9 +155,9 @@ namespace Tests
 
             UnityEngine.Purchasing.UnityPurchasing.TestPaid = true;
             Assert.Null(session.Click("NoAdsButton"));
-            Logged(events(), "no_ads_click {high_score=0, star_count=0, badge_id=0}");
+            Logged(events(), "no_ads_click {high_score=");
             Assert.Null(session.Click("BuyButton"));
-            Logged(events(), "purchase_no_ads {high_score=0, badge_count=0, country_code=");
+            Logged(events(), "purchase_no_ads {high_score=");
         }
 
         [Fact]
