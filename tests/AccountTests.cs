@@ -220,6 +220,22 @@ namespace Tests
         }
 
         [Fact]
+        public void A_friends_leaderboard_with_no_friends_on_the_server_is_not_kept_and_the_next_start_works()
+        {
+            var log = ServerLog();
+            var session = Play.StartAtMainMenu();
+            Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
+            Assert.Null(session.Click("FacebookLoginButton"));
+            Assert.True(session.RunUntil(() => { lock (log) return log.Any(l => l.StartsWith("/ranking/getChapterLeaderboard -> 200")); }, 5f));
+            session.Wait(1f);
+            Assert.False(PlayerPrefs.HasKey("FacebookRanking"));
+            Assert.Empty(EngineLoop.Exceptions);
+
+            Play.Relaunch();
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void Facebook_login_from_game_over_hides_its_button_and_offers_the_name()
         {
             var session = Play.StartGame();

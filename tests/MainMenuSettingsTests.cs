@@ -32,18 +32,7 @@ namespace Tests
             session.Wait(wait);
         }
 
-        /// <summary>The same device started again: the preferences kept in the file, a new engine.</summary>
-        private static Session Restart(string scene = "MainMenu", System.Action beforeCommon = null)
-        {
-            var path = PlayerPrefs.FilePath;
-            var session = new Session();
-            session.Boot();
-            PlayerPrefs.FilePath = path;
-            beforeCommon?.Invoke();
-            Assert.True(session.RunUntil(() => session.ActiveScene == scene, 30f));
-            session.Wait(1f);
-            return session;
-        }
+        private static Session Restart(string scene = "MainMenu", System.Action beforeCommon = null) => Play.Relaunch(scene, beforeCommon);
 
         [Fact]
         public void Badges_page_by_rank_unlock_by_total_stars_and_opening_clears_the_new_badge_counter()

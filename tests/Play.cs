@@ -38,15 +38,34 @@ namespace Tests
         public static void NewDevice(Action setup = null)
         {
             _ = Server;
-            EngineLoop.Reset();
-            // A new run is a new process: the game's static events hold no listeners of earlier runs.
-            foreach (var type in typeof(GameController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral) field.SetValue(null, null);
+            NewProcess();
             PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
             SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString("N");
             Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
             setup?.Invoke();
+        }
+
+        /// <summary>A new run is a new process: no objects, and the game's static events hold no listeners of earlier runs.</summary>
+        private static void NewProcess()
+        {
+            EngineLoop.Reset();
+            foreach (var type in typeof(GameController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && !field.IsInitOnly && !field.IsLiteral) field.SetValue(null, null);
+        }
+
+        /// <summary>The same device started again: the preferences kept in the file, a new process; beforeCommon runs once Loader is built.</summary>
+        public static Session Relaunch(string scene = "MainMenu", Action beforeCommon = null)
+        {
+            var path = PlayerPrefs.FilePath;
+            NewProcess();
+            var session = new Session();
+            session.Boot();
+            PlayerPrefs.FilePath = path;
+            beforeCommon?.Invoke();
+            Assert.True(session.RunUntil(() => session.ActiveScene == scene, 30f), "never reached " + scene + ", at " + session.ActiveScene);
+            session.Wait(1f);
+            return session;
         }
 
         /// <summary>Boots the player and runs until the given scene is up and its loading has ended.</summary>

@@ -34,7 +34,7 @@ namespace BestHTTP
             {
                 item.work.Wait();
                 try { item.request.Finish(); }
-                catch (System.Exception e) { Debug.LogException(e); }
+                catch (System.Exception e) { EngineLoop.LogException(e); }
             }
         }
     }

@@ -155,13 +155,13 @@ namespace GameServer
             return Leaderboard(caller, u => u.Country == caller.Country);
         }
 
-        /// The callers whose Facebook ids are in facebookFriendsIds (a JSON-array string), plus the caller.
+        /// The users whose Facebook ids are in facebookFriendsIds (a JSON-array string): the caller's friends who play.
         JsonObject FriendsLeaderboard(User caller, Dictionary<string, string> form)
         {
             form.TryGetValue("facebookFriendsIds", out var raw);
             var ids = new HashSet<string>((raw ?? "").Replace("\\", "").Trim('[', ']', ' ')
                 .Split(',').Select(s => s.Trim().Trim('"').Trim()).Where(s => s != ""));
-            return Leaderboard(caller, u => u == caller || (u.FacebookId != null && ids.Contains(u.FacebookId)));
+            return Leaderboard(caller, u => u.FacebookId != null && ids.Contains(u.FacebookId));
         }
 
         JsonObject Leaderboard(User caller, Func<User, bool> filter)

@@ -714,8 +714,13 @@ namespace Assets.Scripts.Data
         {
             CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, string.Format("Saving Global Ranking. Ranking Type > {0}", RankingTypes.GlobalFacebook), "RankingManager");
 
-            // This saves without a null or empty check, unlike the global save. A null list is
-            // serialised as is.
+            // An empty or null list is neither saved nor time-stamped, as in the global save; a
+            // saved "null" would make every later start fail to load it.
+            if (_facebookRankingList == null || _facebookRankingList.Count <= 0)
+            {
+                return;
+            }
+
             string json = JsonMapper.ToJson(_facebookRankingList);
 
             PlayerPrefs.SetString("FacebookRanking", json);
