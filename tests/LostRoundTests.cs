@@ -203,7 +203,7 @@ namespace Tests
         }
 
         [Fact]
-        public void The_banner_shows_and_takes_room_but_not_for_a_buyer_of_no_ads_and_hides_where_ads_are_unsupported()
+        public void The_banner_shows_and_takes_room_but_not_for_a_buyer_of_no_ads_who_gets_no_video_either_and_hides_where_ads_are_unsupported()
         {
             var session = Counted(Play.StartGame());
             var banner = (RectTransform)session.Find<BannerAdAdapterView>().transform;
@@ -213,10 +213,14 @@ namespace Tests
             session = Counted(Play.StartAtMainMenu());
             BuyNoAds(session);
             Assert.Null(session.Click("PlayButton"));
-            Assert.True(session.RunUntil(() => session.ActiveScene == "Game", 10f));
+            Assert.True(session.RunUntil(() => session.ActiveScene == "Game" && Play.Level.Faller?.Blocks.Count > 0, 10f));
+            // Nor is a video offered for a lost round.
+            Lose(session);
             session.Wait(3f);
             Assert.DoesNotContain(Advertisement.Shows, s => s.StartsWith("InGameBanner"));
             Assert.Equal(0f, ((RectTransform)session.Find<BannerAdAdapterView>().transform).offsetMax.y);
+            Assert.True(session.RunUntil(() => Scene<GameOverView>().gameObject.activeSelf, 10f));
+            Assert.Equal(0, Play.Resolve<GameData>().ContinuesSpent.Value);
 
             // Where the ad service is unsupported, leaving the game hides the banner without a fault.
             Environment.SetEnvironmentVariable("ADS_UNSUPPORTED", "1");

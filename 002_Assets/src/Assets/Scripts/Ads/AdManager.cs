@@ -153,7 +153,7 @@ public class AdManager
 		// Rewarded
 		public bool IsRewardedReady()
 		{
-			return _unitAds.IsRewardedReady();
+			return RewardedEnabled && _unitAds.IsRewardedReady();
 		}
 
 		/// <summary>
