@@ -41,6 +41,10 @@ namespace Player
             if (toggles.Any()) sb.AppendLine("toggles: " + string.Join(", ", toggles));
             var popups = Object.FindObjectsOfType<Popup>().Select(p => p.GetType().Name).ToList();
             sb.AppendLine("popups: " + (popups.Any() ? string.Join(", ", popups) : "none"));
+            var hints = Object.FindObjectsOfType<MonoBehaviour>()
+                .Where(m => m.GetType().Namespace == "Assets.Scripts.Game.Views.UI.Tutorial" && m.GetType().Name != "TutorialPopup")
+                .GroupBy(m => m.GetType().Name).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key).ToList();
+            if (hints.Any()) sb.AppendLine("tutorial hints: " + string.Join(", ", hints));
             var banner = Object.FindObjectOfType<Assets.Scripts.Game.Views.UI.GameUI.HighScoreNotificationView>();
             if (banner != null && banner.transform.GetChild(0).gameObject.activeSelf) sb.AppendLine("banner: new high score");
             var buttons = Object.FindObjectsOfType<Button>()
