@@ -15,12 +15,8 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time - EngineLoop.levelLoadTime;
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledTime => fixedTime;
-        public static float smoothDeltaTime => deltaTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
@@ -29,7 +25,7 @@ namespace UnityEngine
     {
         private class Timer
         {
-            public float due, repeat; public bool unscaled; public Action action; public Object owner; public string name;
+            public float due; public bool unscaled; public Action action; public Object owner;
         }
 
         private static readonly List<GameObject> _objects = new List<GameObject>();
@@ -39,7 +35,6 @@ namespace UnityEngine
         private static readonly List<GameObject> _deferred = new List<GameObject>();
         private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
         private static int _deferDepth;
-        internal static float levelLoadTime;
 
         /// <summary>Exceptions thrown by game code inside messages and coroutines (Unity logs them and goes on).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -92,7 +87,6 @@ namespace UnityEngine
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.fixedTime = 0f;
             Time.timeScale = 1f;
             Time.frameCount = 0;
-            levelLoadTime = 0f;
             Random.InitState(1);
         }
 
@@ -321,14 +315,8 @@ namespace UnityEngine
 
         #region Timers and destruction
 
-        internal static void Schedule(float delay, bool unscaled, Action action, Object owner = null, string name = null, float repeat = 0f) =>
-            _timers.Add(new Timer { due = (unscaled ? Time.unscaledTime : Time.time) + delay, unscaled = unscaled, action = action, owner = owner, name = name, repeat = repeat });
-
-        internal static void CancelInvoke(Object owner, string name) =>
-            _timers.RemoveAll(t => ReferenceEquals(t.owner, owner) && (name == null || t.name == name));
-
-        internal static bool IsInvoking(Object owner, string name) =>
-            _timers.Any(t => ReferenceEquals(t.owner, owner) && t.name == name);
+        internal static void Schedule(float delay, bool unscaled, Action action, Object owner = null) =>
+            _timers.Add(new Timer { due = (unscaled ? Time.unscaledTime : Time.time) + delay, unscaled = unscaled, action = action, owner = owner });
 
         private static void RunTimers()
         {
@@ -336,7 +324,7 @@ namespace UnityEngine
             {
                 if (!_timers.Contains(t)) continue;
                 if ((t.unscaled ? Time.unscaledTime : Time.time) < t.due) continue;
-                if (t.repeat > 0f) t.due += t.repeat; else _timers.Remove(t);
+                _timers.Remove(t);
                 if (!ReferenceEquals(t.owner, null) && !Object.Alive(t.owner)) { _timers.Remove(t); continue; }
                 try { t.action(); }
                 catch (Exception e) { LogException(e is TargetInvocationException ti ? ti.InnerException : e); }
@@ -440,7 +428,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -450,25 +437,11 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private readonly float _until;
-        public WaitForSecondsRealtime(float time) { _until = Time.unscaledTime + time; }
-        public override bool keepWaiting => Time.unscaledTime < _until;
-    }
-
     public sealed class WaitUntil : CustomYieldInstruction
     {
         private readonly Func<bool> _predicate;
         public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
         public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => _predicate();
     }
 
     public class AsyncOperation : YieldInstruction

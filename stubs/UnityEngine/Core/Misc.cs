@@ -100,7 +100,6 @@ namespace UnityEngine
         public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
         public static object FromJson(string json, Type type) =>
             string.IsNullOrEmpty(json) ? null : JsonConvert.DeserializeObject(json, type, Settings);
-        public static void FromJsonOverwrite(string json, object target) => JsonConvert.PopulateObject(json, target, Settings);
     }
 
     public static class Resources
@@ -120,8 +119,6 @@ namespace UnityEngine
             if (type.IsInstanceOfType(asset)) return asset;
             return asset is GameObject go && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type) : null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object =>
-            _assets.Where(kv => kv.Key.StartsWith(path)).Select(kv => Load(kv.Key, typeof(T))).OfType<T>().ToArray();
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
     }
 

@@ -100,7 +100,6 @@ namespace UnityEngine.SceneManagement
             var data = new SceneData { name = _buildList[index].name, buildIndex = index, loaded = true };
             _loaded.Add(data);
             if (mode == LoadSceneMode.Single || _active == null || !_active.loaded) _active = data;
-            EngineLoop.levelLoadTime = Time.time;
             EngineLoop.Deferred(() =>
             {
                 var previous = _building;

@@ -14,7 +14,5 @@ namespace UnityEngine
                 ?? Convert.ToHexString(System.Security.Cryptography.SHA1.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant());
             set => _deviceId = value;
         }
-        public static string deviceModel => "Stand-in device";
-        public static string operatingSystem => Environment.OSVersion.ToString();
     }
 }
