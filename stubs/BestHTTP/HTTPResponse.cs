@@ -18,7 +18,6 @@ namespace BestHTTP
 
         public int StatusCode { get; }
         public string Message { get; }
-        public bool IsSuccess => StatusCode >= 200 && StatusCode < 300;
         public Dictionary<string, List<string>> Headers { get; }
         public byte[] Data { get; }
         public string DataAsText => _dataAsText ??= Data == null ? null : Encoding.UTF8.GetString(Data);

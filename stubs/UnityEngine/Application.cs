@@ -32,35 +32,11 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.raldadex.pliq";
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static NetworkReachability internetReachability { get; private set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool QuitRequested { get; private set; }
-
-        public static string persistentDataPath
-        {
-            get
-            {
-                if (_persistentDataPath == null)
-                {
-                    _persistentDataPath = Path.Combine(Path.GetTempPath(), "UnityPersistentData");
-                    Directory.CreateDirectory(_persistentDataPath);
-                }
-                return _persistentDataPath;
-            }
-            set => _persistentDataPath = value;
-        }
-
-        private static string _persistentDataPath;
 
         public static void OpenURL(string url)
         {
             OpenedUrls.Add(url);
-        }
-
-        public static void Quit()
-        {
-            QuitRequested = true;
         }
 
         // Stand-in only: the player or a test switches the network on or off.

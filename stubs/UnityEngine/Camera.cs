@@ -9,7 +9,6 @@ namespace UnityEngine
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 
         // The enabled camera on an active object tagged "MainCamera" (the first one found).
@@ -61,9 +60,6 @@ namespace UnityEngine
             var v = WorldToViewportPoint(position);
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) =>
-            ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
 
         public Vector3 ScreenToViewportPoint(Vector3 position) =>
             new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);

@@ -19,7 +19,6 @@ namespace UnityEngine
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100f;
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
 
         public float scaleFactor
         {
@@ -35,12 +34,6 @@ namespace UnityEngine
             renderMode == RenderMode.ScreenSpaceOverlay ? null
             : renderMode == RenderMode.ScreenSpaceCamera || worldCamera != null ? worldCamera
             : Camera.main;
-
-        public static void ForceUpdateCanvases()
-        {
-            foreach (var canvas in FindObjectsOfType<Canvas>())
-                canvas.Drive();
-        }
 
         private void OnEnable() => Drive();
 

@@ -33,7 +33,6 @@ namespace UnityEngine
         private static bool _mouseHeld, _prevMouseHeld;
         private static int _frame;
 
-        public static bool touchSupported => true;
 
         public static int touchCount { get { Sync(); return _touches.Length; } }
         public static Touch[] touches { get { Sync(); return (Touch[])_touches.Clone(); } }

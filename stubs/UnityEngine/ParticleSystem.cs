@@ -16,7 +16,6 @@ namespace UnityEngine
         private Color _startColor = Color.white;
 
         public bool isPlaying => _playing && (_loop || Time.time - _startTime < _duration);
-        public bool isStopped => !isPlaying;
 
         public MainModule main => new MainModule(this);
 

@@ -16,12 +16,5 @@ namespace UnityEngine
         }
 
         private static Rect? _safeArea;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreen = fullscreen;
-        }
     }
 }

@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public virtual string name { get => _name; set => _name = value; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => _id;
 
         internal static bool Alive(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
 

@@ -15,9 +15,7 @@ namespace UnityEngine.SceneManagement
         public string name => data?.name;
         public int buildIndex => data?.buildIndex ?? -1;
         public bool isLoaded => data != null && data.loaded;
-        public int rootCount => data?.roots.Count ?? 0;
         public int handle => data?.handle ?? 0;
-        public bool IsValid() => data != null;
         public GameObject[] GetRootGameObjects() => data.roots.Where(g => !g.destroyed).ToArray();
         public static bool operator ==(Scene a, Scene b) => a.data == b.data;
         public static bool operator !=(Scene a, Scene b) => a.data != b.data;
@@ -51,11 +49,7 @@ namespace UnityEngine.SceneManagement
         /// <summary>Stand-in only: adds a scene to the build list; build creates its objects.</summary>
         public static void RegisterScene(string name, Action build) => _buildList.Add((name, build));
 
-        public static int sceneCount => _loaded.Count;
-        public static int sceneCountInBuildSettings => _buildList.Count;
         public static Scene GetActiveScene() => new Scene(_active);
-        public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded) return false; _active = scene.data; return true; }
-        public static Scene GetSceneAt(int index) => new Scene(_loaded[index]);
         public static Scene GetSceneByName(string name) => new Scene(_loaded.FirstOrDefault(s => s.name == name));
 
         public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(name, mode);

@@ -20,12 +20,6 @@ namespace UnityEngine.UI
             set => SetNormalizedPosition(value, 0);
         }
 
-        public float verticalNormalizedPosition
-        {
-            get => GetNormalizedPosition(1);
-            set => SetNormalizedPosition(value, 1);
-        }
-
         private RectTransform View => m_Viewport != null ? m_Viewport : (RectTransform)transform;
 
         // Content and view extents on one axis, in the view's local space.
