@@ -1,5 +1,5 @@
-// The player: starts the game server stand-in on 127.0.0.1 (unless GAME_SERVER_URL names one),
-// loads build scene 0 and reads commands from standard input, one a line.
+// The player: starts the game server stand-in on 127.0.0.1 (unless GAME_SERVER_URL names one), which keeps its
+// users beside the preferences file, loads build scene 0 and reads commands from standard input, one a line.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -8,7 +8,7 @@ namespace Player
 {
     public static class Program
     {
-        private const string Help = "commands: tap X Y | drag X1 Y1 X2 Y2 | click NAME | type NAME TEXT | wait SECONDS | network on|off | screen | options | option NAME [VALUE] | quit";
+        private const string Help = "commands: tap X Y | drag X1 Y1 X2 Y2 | click NAME | type NAME [TEXT] | wait SECONDS | network on|off | facebook succeed|fail|cancel | screen | options | option NAME [VALUE] | quit";
 
         public static int Main(string[] args)
         {
@@ -16,7 +16,7 @@ namespace Player
             GameServer.Server server = null;
             if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null)
             {
-                server = new GameServer.Server { Log = line => Console.WriteLine("[server] " + line) }.Start(0);
+                server = new GameServer.Server(UnityEngine.PlayerPrefs.FilePath + ".server.json") { Log = line => Console.WriteLine("[server] " + line) }.Start(0);
                 Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + server.Port);
             }
 
@@ -51,7 +51,8 @@ namespace Player
                 case "click":
                     return parts.Length == 2 ? session.Click(parts[1]) : "usage: click NAME";
                 case "type":
-                    return parts.Length >= 3 ? session.Type(parts[1], line.Substring(line.IndexOf(parts[1], 5) + parts[1].Length + 1)) : "usage: type NAME TEXT";
+                    if (parts.Length < 2) return "usage: type NAME [TEXT]";
+                    return session.Type(parts[1], parts.Length == 2 ? "" : line.Substring(line.IndexOf(parts[1], 5) + parts[1].Length + 1));
                 case "wait":
                     if (parts.Length != 2 || !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) || seconds < 0)
                         return "usage: wait SECONDS";
@@ -61,6 +62,11 @@ namespace Player
                     // The device's connection switched on or off, as airplane mode would.
                     if (parts.Length != 2 || (parts[1] != "on" && parts[1] != "off")) return "usage: network on|off";
                     UnityEngine.Application.SetInternetReachability(parts[1] == "on" ? UnityEngine.NetworkReachability.ReachableViaLocalAreaNetwork : UnityEngine.NetworkReachability.NotReachable);
+                    return null;
+                case "facebook":
+                    // The sign-in service's answer to the logins that follow.
+                    if (parts.Length != 2 || !Enum.TryParse<Facebook.Unity.TestLoginOutcome>(parts[1], true, out var outcome)) return "usage: facebook succeed|fail|cancel";
+                    Facebook.Unity.FB.TestLoginOutcome = outcome;
                     return null;
                 case "screen":
                     return ScreenView.Render();

@@ -1,4 +1,4 @@
-// Prints, as they happen, what the game asked of the ad, push, analytics, sign-in and link stand-ins.
+// Prints, as they happen, what the game asked of the ad, push, analytics, sign-in, link and vibration stand-ins.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +15,7 @@ namespace Player
             ("analytics/firebase", () => Firebase.Analytics.FirebaseAnalytics.Events),
             ("analytics/unity", () => UnityEngine.Analytics.Analytics.Events),
             ("open url", () => UnityEngine.Application.OpenedUrls),
+            ("vibrate", () => UnityEngine.Handheld.Calls),
         };
 
         private readonly int[] _seen = new int[Sources.Length];

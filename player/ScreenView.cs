@@ -1,5 +1,5 @@
 // `screen`: what a player would see, as text: the scene, the board, the visible texts, the open
-// popups and the buttons that can be pressed.
+// popups, the sounds playing and the buttons that can be pressed.
 using System.Linq;
 using System.Text;
 using Assets.Scripts.Game.Models.Blocks;
@@ -45,6 +45,8 @@ namespace Player
                 .Where(m => m.GetType().Namespace == "Assets.Scripts.Game.Views.UI.Tutorial" && m.GetType().Name != "TutorialPopup")
                 .GroupBy(m => m.GetType().Name).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key).ToList();
             if (hints.Any()) sb.AppendLine("tutorial hints: " + string.Join(", ", hints));
+            var audio = Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => $"{a.clip.name} (volume {a.volume:0.##})").ToList();
+            if (audio.Any()) sb.AppendLine("audio: " + string.Join(", ", audio));
             var banner = Object.FindObjectOfType<Assets.Scripts.Game.Views.UI.GameUI.HighScoreNotificationView>();
             if (banner != null && banner.transform.GetChild(0).gameObject.activeSelf) sb.AppendLine("banner: new high score");
             var buttons = Object.FindObjectsOfType<Button>()

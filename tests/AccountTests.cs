@@ -137,10 +137,51 @@ namespace Tests
             Assert.Null(session.Click("ReplayButton"));
             Assert.True(session.RunUntil(() => Count(log, "/user/syncUserData") == 2, 5f));
 
+            // Without a connection the way home's sync fails unsent, and the game hears of it.
+            bool? synced = null;
+            UserDataManager.SyncUserDataCompleted += ok => synced = ok;
+            Assert.Null(Program.Execute(session, "network off"));
             Assert.Null(session.Click("PauseButton"));
             Assert.Null(session.Click("MainMenuButton"));
-            Assert.True(session.RunUntil(() => session.ActiveScene == "MainMenu" && Count(log, "/user/syncUserData") == 3, 10f));
+            Assert.True(session.RunUntil(() => session.ActiveScene == "MainMenu" && synced != null, 10f));
+            Assert.False(synced);
+            Assert.Equal(2, Count(log, "/user/syncUserData"));
             Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void A_later_run_logs_in_to_the_account_the_server_kept_with_its_chosen_name()
+        {
+            var url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            GameServer.Server server = null;
+            // The server as the player starts it: its users kept beside the preferences.
+            void StartServer()
+            {
+                server = new GameServer.Server(PlayerPrefs.FilePath + ".server.json").Start(0);
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + server.Port);
+            }
+            try
+            {
+                var session = Play.StartAtMainMenu(StartServer);
+                Assert.Null(session.Click("FacebookLoginButton"));
+                Assert.True(session.RunUntil(() => Shown<ChangeUserNameView>(), 5f));
+                Assert.Null(Program.Execute(session, "type UserNameInput Alice"));
+                Assert.Null(session.Click("ChangeNameOkButton"));
+                session.Wait(1f);
+                server.Dispose();
+
+                var log = new List<string>();
+                StartServer();
+                server.Log = line => { lock (log) log.Add(line); };
+                Play.Relaunch();
+                Assert.Contains("text UserName: Alice", ScreenView.Render());
+                lock (log) Assert.DoesNotContain(log, l => l.StartsWith("/user/registerUser"));
+            }
+            finally
+            {
+                server?.Dispose();
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+            }
         }
 
         [Fact]
@@ -254,18 +295,18 @@ namespace Tests
             var session = Play.StartAtMainMenu();
             Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
 
-            FB.TestLoginOutcome = TestLoginOutcome.Fail;
+            Assert.Null(Program.Execute(session, "facebook fail"));
             Assert.Null(session.Click("FacebookLoginButton"));
             Assert.True(session.RunUntil(Shown<LoginFailedPopupView>, 2f));
             Assert.Null(session.Click("LoginFailedCloseButton"));
             Assert.True(session.RunUntil(() => !Shown<LoginFailedPopupView>(), 2f));
 
-            FB.TestLoginOutcome = TestLoginOutcome.Cancel;
+            Assert.Null(Program.Execute(session, "facebook cancel"));
             Assert.Null(session.Click("FacebookLoginButton"));
             session.Wait(1f);
             Assert.False(Shown<LoginFailedPopupView>());
 
-            FB.TestLoginOutcome = TestLoginOutcome.Succeed;
+            Assert.Null(Program.Execute(session, "facebook succeed"));
             Assert.Null(session.Click("FacebookLoginButton"));
             Assert.True(session.RunUntil(() => Count(log, "/user/loginUser") >= 2, 5f));
             session.Wait(1f);
@@ -288,9 +329,9 @@ namespace Tests
             Assert.Null(session.Click("ChangeUserNameButton"));
             Assert.True(session.RunUntil(Shown<ChangeUserNameView>, 2f));
             var field = UnityEngine.Object.FindObjectsOfType<InputField>().Single(f => f.gameObject.name == "UserNameInput");
-            foreach (var refused in new[] { "ab", "Twelve chars" })
+            foreach (var refused in new[] { "", "ab", "Twelve chars" })
             {
-                Assert.Null(session.Type("UserNameInput", refused));
+                Assert.Null(Program.Execute(session, "type UserNameInput " + refused));
                 Assert.Null(session.Click("ChangeNameOkButton"));
                 Assert.Equal(before, field.text);
                 Assert.Equal(before, Users.UserData.userName);

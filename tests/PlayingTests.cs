@@ -11,8 +11,8 @@ using Assets.Scripts.Game.Views.Blocks.Particles;
 using Assets.Scripts.Game.Views.Levels;
 using Assets.Scripts.Game.Views.UI.GameUI;
 using Assets.Scripts.Game.Views.UI.MainMenu;
-using Assets.Scripts.Helpers.Audio;
 using CodeStage.AntiCheat.ObscuredTypes;
+using Player;
 using Spine.Unity;
 using TMPro;
 using UnityEngine;
@@ -59,9 +59,6 @@ namespace Tests
 
         private static bool InGame() => Play.Level != null && Play.Level.Faller != null && Play.Level.Faller.Blocks.Count > 0;
 
-        private static bool Playing(AudioClipType clip) =>
-            Object.FindObjectsOfType<AudioSource>().Any(s => s.clip != null && s.clip.name == clip.ToString() && s.isPlaying);
-
         [Fact]
         public void Touch_and_drag_draw_and_erase_and_a_refused_cell_sounds_and_shakes()
         {
@@ -78,12 +75,25 @@ namespace Tests
             locked.Enabled = true;
             locked.Type = BlockType.Unstable;
             var skeleton = locked.GetComponentInChildren<SkeletonAnimation>().transform;
+            var output = new List<string>();
+            session.Output = output.Add;
             Assert.Null(session.Tap(5, 0));
             Assert.True(locked.Enabled);
-            Assert.True(Playing(AudioClipType.PurpleCell));
+            Assert.Contains("PurpleCell (volume 1)", Program.Execute(session, "screen"));
+            Assert.Equal(new[] { "[vibrate] Vibrate" }, output.Where(l => l.StartsWith("[vibrate]")));
             Assert.NotEqual(Vector3.zero, skeleton.localPosition);
             session.Wait(0.5f);
             Assert.Equal(Vector3.zero, skeleton.localPosition);
+
+            // With sound and vibration switched off in the pause menu, the next refused cell is silent and still.
+            Assert.Null(session.Click("PauseButton"));
+            Assert.Null(session.Click("SoundToggle"));
+            Assert.Null(session.Click("VibrationToggle"));
+            Assert.Null(session.Click("ResumeButton"));
+            session.Wait(1f);
+            Assert.Null(session.Tap(5, 0));
+            Assert.Contains("PurpleCell (volume 0)", Program.Execute(session, "screen"));
+            Assert.Single(output, l => l.StartsWith("[vibrate]"));
             Assert.Empty(EngineLoop.Exceptions);
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Advertisements 3.x (ad service): ready after Initialize, Show completes on the next frame
 // (Finished), banners load and show at once; every show is recorded in Advertisement.Shows as "placement: result".
 // Test-only: Advertisement.TestNotReady makes every placement not ready (Show then fails, banners fail to load).
+// A device without the service: ADS_UNSUPPORTED=1 in the environment makes isSupported false, as in Monetization.
 // State is dropped when the engine is reset (EngineLoop.Reset).
 using System;
 using System.Collections.Generic;
@@ -61,7 +62,7 @@ namespace UnityEngine.Advertisements
             set { Sync(); _testNotReady = value; }
         }
 
-        public static bool isSupported => true;
+        public static bool isSupported => System.Environment.GetEnvironmentVariable("ADS_UNSUPPORTED") != "1";
         public static bool isInitialized { get { Sync(); return _initialized; } }
         public static bool isShowing => false;
 

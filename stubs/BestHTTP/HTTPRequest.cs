@@ -1,5 +1,6 @@
 // Stand-in for BestHTTP.HTTPRequest: sent for real with System.Net.Http, form fields url-encoded or
-// multipart (once a value is longer than 256 chars), callback delivered on the frame loop.
+// multipart (once a value is longer than 256 chars), callback delivered on the frame loop. While the device has
+// no connection (Application.internetReachability), a request fails unsent, with no response.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -55,7 +56,8 @@ namespace BestHTTP
         public HTTPRequest Send()
         {
             State = HTTPRequestStates.Queued;
-            HTTPUpdateDelegator.Enqueue(this, Task.Run(SendAsync));
+            var offline = UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable;
+            HTTPUpdateDelegator.Enqueue(this, Task.Run(() => SendAsync(offline)));
             return this;
         }
 
@@ -64,12 +66,13 @@ namespace BestHTTP
             Callback?.Invoke(this, Response);
         }
 
-        private async Task SendAsync()
+        private async Task SendAsync(bool offline)
         {
             State = HTTPRequestStates.Processing;
             using var timeout = new CancellationTokenSource(Timeout);
             try
             {
+                if (offline) throw new HttpRequestException("Network is unreachable", new SocketException((int)SocketError.NetworkUnreachable));
                 using var message = BuildMessage();
                 using var answer = await Client.SendAsync(message, HttpCompletionOption.ResponseContentRead, timeout.Token);
                 var headers = new Dictionary<string, List<string>>();

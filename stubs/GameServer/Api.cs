@@ -1,6 +1,8 @@
-// Stand-in for the game server's endpoints: users, sessions, profiles and leaderboards kept in memory.
+// Stand-in for the game server's endpoints: users, sessions, profiles and leaderboards kept in memory,
+// and the users with their devices kept in a file (when given one) that a later start reads back.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -34,30 +36,61 @@ namespace GameServer
         const int MissingUserData = 1, InvalidUserSession = 2, MissingUserId = 3, MissingDeviceUniqueId = 5,
             MissingUserName = 8, MissingPlatformUserId = 10, NotImplemented = -10, UserNotRegistered = 210, UnknownUser = 100;
 
+        static readonly JsonSerializerOptions FileOptions = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+
         readonly object _lock = new object();
-        readonly List<User> _users = new List<User>();
-        readonly Dictionary<string, string> _deviceToUser = new Dictionary<string, string>();
+        readonly string _file;
+        List<User> _users = new List<User>();
+        Dictionary<string, string> _deviceToUser = new Dictionary<string, string>();
         readonly Dictionary<string, string> _tokenToUser = new Dictionary<string, string>();
         int _nextId = 1;
+
+        /// What the file keeps: the users and the devices they registered from.
+        sealed class Saved
+        {
+            public int NextId;
+            public List<User> Users;
+            public Dictionary<string, string> Devices;
+        }
+
+        public Api(string file)
+        {
+            _file = file;
+            if (file == null || !File.Exists(file))
+                return;
+            var saved = JsonSerializer.Deserialize<Saved>(File.ReadAllText(file), FileOptions);
+            (_nextId, _users, _deviceToUser) = (saved.NextId, saved.Users, saved.Devices);
+        }
 
         public (int, JsonObject) Handle(string path, Dictionary<string, string> form, string token)
         {
             lock (_lock)
             {
-                switch (path)
+                var answer = Route(path, form, token);
+                if (_file != null)
                 {
-                    case "/user/checkUserExist": return (200, CheckUserExist(form));
-                    case "/user/registerUser": return (200, RegisterUser(form));
-                    case "/user/loginUser": return (200, LoginUser(form));
-                    case "/user/facebookOverride": return (200, FacebookOverride(Session(token), form));
-                    case "/user/syncUserData": return (200, SyncUserData(Session(token), form));
-                    case "/user/updateUserName": return (200, UpdateUserName(Session(token), form));
-                    case "/user/deleteByUserId": return (200, DeleteByUserId(form));
-                    case "/ranking/getGeneralLeaderboard": return (200, Leaderboard(Session(token), u => true));
-                    case "/ranking/getLocalLeaderboard": return (200, LocalLeaderboard(Session(token)));
-                    case "/ranking/getChapterLeaderboard": return (200, FriendsLeaderboard(Session(token), form));
-                    default: throw new ApiError(404, NotImplemented, "unknown path " + path);
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_file)));
+                    File.WriteAllText(_file, JsonSerializer.Serialize(new Saved { NextId = _nextId, Users = _users, Devices = _deviceToUser }, FileOptions));
                 }
+                return answer;
+            }
+        }
+
+        (int, JsonObject) Route(string path, Dictionary<string, string> form, string token)
+        {
+            switch (path)
+            {
+                case "/user/checkUserExist": return (200, CheckUserExist(form));
+                case "/user/registerUser": return (200, RegisterUser(form));
+                case "/user/loginUser": return (200, LoginUser(form));
+                case "/user/facebookOverride": return (200, FacebookOverride(Session(token), form));
+                case "/user/syncUserData": return (200, SyncUserData(Session(token), form));
+                case "/user/updateUserName": return (200, UpdateUserName(Session(token), form));
+                case "/user/deleteByUserId": return (200, DeleteByUserId(form));
+                case "/ranking/getGeneralLeaderboard": return (200, Leaderboard(Session(token), u => true));
+                case "/ranking/getLocalLeaderboard": return (200, LocalLeaderboard(Session(token)));
+                case "/ranking/getChapterLeaderboard": return (200, FriendsLeaderboard(Session(token), form));
+                default: throw new ApiError(404, NotImplemented, "unknown path " + path);
             }
         }
 

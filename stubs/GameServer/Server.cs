@@ -1,4 +1,4 @@
-// Stand-in for the game's backend server: a minimal HTTP/1.1 server on 127.0.0.1 in front of the in-memory Api.
+// Stand-in for the game's backend server: a minimal HTTP/1.1 server on 127.0.0.1 in front of the Api.
 //
 // Wire contract (the client-side HTTPResponse extensions must match it):
 //   Requests:  POST <path>, string form fields as application/x-www-form-urlencoded or multipart/form-data;
@@ -32,8 +32,14 @@ namespace GameServer
     {
         static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
-        readonly Api _api = new Api();
+        readonly Api _api;
         TcpListener _listener;
+
+        /// dataFile (null = none) keeps the users between starts: read at start, written after each request.
+        public Server(string dataFile = null)
+        {
+            _api = new Api(dataFile);
+        }
 
         public int Port { get; private set; }
 

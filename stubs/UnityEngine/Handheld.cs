@@ -1,10 +1,12 @@
-// Stand-in for UnityEngine.Handheld (the phone): Vibrate only counts the calls, so a run can print them.
+// Stand-in for UnityEngine.Handheld (the phone): Vibrate only records the call in Calls, so a run can print it.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public static class Handheld
     {
-        public static int VibrateCount { get; private set; }
+        public static readonly List<string> Calls = new List<string>();
 
-        public static void Vibrate() => VibrateCount++;
+        public static void Vibrate() => Calls.Add("Vibrate");
     }
 }

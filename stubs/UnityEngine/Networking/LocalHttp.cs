@@ -1,4 +1,5 @@
-// Helper for the web stand-ins (UnityWebRequest, WWW): a plain GET that only reaches this machine (127.0.0.1/localhost); any other host fails as it would with no internet.
+// Helper for the web stand-ins (UnityWebRequest, WWW): a plain GET that only reaches this machine (127.0.0.1/localhost); any other host,
+// or any host while the device has no connection (Application.internetReachability), fails as it would with no internet.
 using System;
 using System.Net.Http;
 
@@ -19,7 +20,7 @@ namespace UnityEngine.Networking
                 error = "Malformed URL";
                 return;
             }
-            if (!uri.IsLoopback)
+            if (!uri.IsLoopback || Application.internetReachability == NetworkReachability.NotReachable)
             {
                 error = "Cannot resolve destination host";
                 return;
