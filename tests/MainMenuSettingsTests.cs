@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Assets.Scripts.Data;
 using Assets.Scripts.Game.Models.Data;
@@ -97,11 +98,16 @@ namespace Tests
             Assert.False(Shown("RateUsDot"));
         }
 
-        private static void NewerConfig(bool required) => Resources.Register("GameConfig",
-            new TextAsset("{\"version\":\"1\",\"latest_version\":\"1.1.0\",\"required\":" + (required ? "true" : "false") + ",\"rankingUpdateFrequency\":5}") { name = "GameConfig" });
+        /// <summary>Whoever runs the game server announces a newer version, required or not.</summary>
+        private static void NewerConfig(bool required)
+        {
+            var file = Path.Combine(Path.GetTempPath(), "config-" + System.Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(file, "{\"version\":\"1\",\"latest_version\":\"1.1.0\",\"required\":" + (required ? "true" : "false") + ",\"rankingUpdateFrequency\":5}");
+            System.Environment.SetEnvironmentVariable("GAME_CONFIG_FILE", file);
+        }
 
         [Fact]
-        public void Update_prompt_later_is_remembered_for_that_version_and_a_required_one_has_no_way_past()
+        public void Update_prompt_from_the_server_later_is_remembered_for_that_version_and_a_required_one_has_no_way_past()
         {
             NewVersionView.IsShowed = false;
             Play.NewDevice(() => { ObscuredPrefs.SetBool("BasicTutorialCompleted", true); ObscuredPrefs.SetBool("BlockedBlockTutorialCompleted", true); ObscuredPrefs.SetInt("UserAgreementAccepted", 1); });

@@ -42,6 +42,8 @@ namespace Tests
             PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
             SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString("N");
             Application.SetInternetReachability(NetworkReachability.ReachableViaLocalAreaNetwork);
+            // The server announces the config the game ships.
+            Environment.SetEnvironmentVariable("GAME_CONFIG_FILE", null);
             setup?.Invoke();
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the game server's endpoints: users, sessions, profiles and leaderboards kept in memory,
+// Stand-in for the game server's endpoints: users, sessions, profiles and leaderboards kept in memory, the game config,
 // and the users with their devices kept in a file (when given one) that a later start reads back.
 using System;
 using System.Collections.Generic;
@@ -90,9 +90,14 @@ namespace GameServer
                 case "/ranking/getGeneralLeaderboard": return (200, Leaderboard(Session(token), u => true));
                 case "/ranking/getLocalLeaderboard": return (200, LocalLeaderboard(Session(token)));
                 case "/ranking/getChapterLeaderboard": return (200, FriendsLeaderboard(Session(token), form));
+                case "/data/getGameDataFile": return (200, GameDataFile());
                 default: throw new ApiError(404, NotImplemented, "unknown path " + path);
             }
         }
+
+        /// The game config the server announces: the file GAME_CONFIG_FILE names, else the one the game ships.
+        static JsonObject GameDataFile() =>
+            (JsonObject)JsonNode.Parse(File.ReadAllText(Environment.GetEnvironmentVariable("GAME_CONFIG_FILE") ?? Path.Combine(AppContext.BaseDirectory, "GameConfig.json")));
 
         JsonObject CheckUserExist(Dictionary<string, string> form)
         {

@@ -1,17 +1,19 @@
 using System;
+using Assets.Plugins.Raldadex.CreaBestHTTP.Model;
 using Assets.Scripts.Dto;
+using Assets.Scripts.Helpers.Request.Common;
 using Assets.Scripts.Helpers.Util;
+using BestHTTP;
 using Data.Dto;
 using LitJson;
-using UniRx;
 using UnityEngine;
 
 namespace Assets.Scripts.Helpers.Request
 {
     /// <summary>
-    /// Loads the game config shipped in Resources and compares its latest version with the running
-    /// build. LoadGameDataCompleted is raised on the next frame, after the services that are built
-    /// with this one have subscribed.
+    /// Starts from the game config shipped in Resources, asks the game server for the current one
+    /// and compares its latest version with the running build. LoadGameDataCompleted is raised once
+    /// the server has answered, or has failed to (the shipped copy is kept then).
     /// </summary>
     public class GameConfigManager
     {
@@ -35,6 +37,22 @@ namespace Assets.Scripts.Helpers.Request
         public GameConfigManager()
         {
             var gameConfigText = Resources.Load<TextAsset>(GameConfigResource).text;
+            Load(gameConfigText);
+
+            new CreaHTTPRequest(new Uri(ConnectionController.GetGameDataFile), HTTPMethods.Post, (isSuccess, hasServerError, errorCode, responseData) =>
+            {
+                if (isSuccess)
+                {
+                    gameConfigText = responseData;
+                    Load(gameConfigText);
+                }
+
+                LoadGameDataCompleted.SafeInvoke(gameConfig, gameConfigText);
+            }).SendRequest();
+        }
+
+        private void Load(string gameConfigText)
+        {
             gameConfig = JsonMapper.ToObject<GameConfig>(gameConfigText);
 
             LatestVersion = new LatestVersion
@@ -51,8 +69,6 @@ namespace Assets.Scripts.Helpers.Request
             {
                 LatestUpdateResult = UpdateResult.None;
             }
-
-            Observable.NextFrame().Subscribe(_ => LoadGameDataCompleted.SafeInvoke(gameConfig, gameConfigText));
         }
     }
 }
