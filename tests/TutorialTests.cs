@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Assets.Scripts.Game.Controllers;
 using Assets.Scripts.Game.Models.Blocks.BlockModels;
 using Assets.Scripts.Game.Models.Data;
@@ -95,6 +96,9 @@ namespace Tests
             Assert.True(session.RunUntil(() => rounds > 0, 10f));
             Type(session, "tap 5 0");
             Assert.True(level.Grid[5, 0].Enabled);
+            // The basic tutorial's hints go, one every 3 s.
+            Assert.Contains("tutorial hints: TutorialBlockGhost", ScreenView.Render());
+            Assert.True(session.RunUntil(() => !Regex.IsMatch(ScreenView.Render(), "TutorialBlockGhost|TutorialAnimation"), 30f));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -154,6 +158,7 @@ namespace Tests
             Assert.True(ObscuredPrefs.GetBool(TutorialData.BlockedBlockTutorialCompletedPref));
             Assert.NotSame(blinking, CellMaterial(1, 0));
             Assert.NotNull(CellMaterial(1, 0));
+            Assert.DoesNotContain("tutorial hints", ScreenView.Render());
             Assert.Contains("DropButton", ScreenView.Render());
             Assert.Equal(new[] { "popup_next1", "popup_next2" }, Steps());
             Assert.Contains("tutorial_complete {tutorial_id=BasicTutorial}", FirebaseAnalytics.Events);

@@ -217,6 +217,10 @@ namespace Assets.Scripts.Game.Controllers
 
         private void ClearTutorialInstantiateds()
         {
+            // The coroutine takes what has been spawned so far; a second call, or a later spawn,
+            // starts on a new list instead of changing the one being destroyed.
+            StartCoroutine(DeleteInstantiatedObjects());
+            _instantiated = new LinkedList<GameObject>();
         }
 
         private IEnumerator DeleteInstantiatedObjects()
