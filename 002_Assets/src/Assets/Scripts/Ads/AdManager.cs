@@ -86,7 +86,8 @@ public class AdManager
 		}
 
 		/// <summary>
-		/// These only set a flag on this class; the Show methods shown here never read it.
+		/// These only set a flag on this class; IsRewardedReady reads the rewarded one, and no Show
+		/// method reads either.
 		/// </summary>
 		public void DisableRewarded()
 		{

@@ -336,7 +336,7 @@ namespace Assets.Scripts.Game.Controllers
 
         private void OnScreenChange(ScreenType screenType)
         {
-            // The Default and Settings screens produce no screen event.
+            // The None and Settings screens produce no screen event.
             if(screenType == ScreenType.None || screenType == ScreenType.Settings)
             {
                 return;

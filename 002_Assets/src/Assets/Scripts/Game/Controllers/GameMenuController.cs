@@ -162,7 +162,7 @@ namespace Assets.Scripts.Game.Controllers
             var mainMenuAudioSource = _audioManager.GetComponents<AudioSource>().FirstOrDefault(x =>
                 x.clip != null && x.clip == mainMenuMusic);
 
-            if (_adData.CheckAdShowRequirements(InGameAdTypes.InterstitialAd) && _adManager.IsInterstitialReady())
+            if (_adData.CheckAdShowRequirements(InGameAdTypes.WaC) && _adManager.IsInterstitialReady())
             {
                 _adManager.OnInterstitialStarted += OnInterstitialStarted;
                 _adManager.OnInterstitialResult += OnInterstitialResult;
