@@ -197,7 +197,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Push_follows_the_settings_and_pause_toggles_off_and_on_again()
+        public void Push_follows_the_settings_and_the_pause_toggle_which_shows_the_stored_choice_each_time()
         {
             var session = Play.StartAtMainMenu(() => ObscuredPrefs.DeleteKey("UserAgreementAccepted"));
             bool Subscribed() => OneSignal.GetPermissionSubscriptionState().subscriptionStatus.subscribed;
@@ -219,6 +219,13 @@ namespace Tests
             Click(session, "NotificationToggle");
             Assert.True(Subscribed());
             Assert.Equal("SetSubscription True", OneSignal.Calls.Last(c => c.StartsWith("SetSubscription")));
+            Click(session, "NotificationToggle");
+            Click(session, "ResumeButton");
+            // Subscribed meanwhile from the debug panel: the pause menu shows it when it opens again.
+            Assert.Null(Program.Execute(session, "option RegisterNotification"));
+            Assert.True(Subscribed());
+            Click(session, "PauseButton");
+            Assert.True(Toggle("NotificationToggle"));
         }
 
         [Fact]

@@ -332,10 +332,13 @@ namespace Tests
             Assert.Null(session.Click("MainMenuButton"));
             Assert.True(session.RunUntil(() => session.ActiveScene == "MainMenu", 10f));
             session.Wait(1f);
-            // A new game starts at the first difficulty (2-high pieces, no hard blocks) whatever the save's stars.
+            // A new game of a later run (the mode starts at None) is Classic and starts at the first difficulty
+            // (2-high pieces, no hard blocks) whatever the save's stars.
             var save = Play.Resolve<SavableLevelStateData>();
             save.SavableLevelState.StarCount = 60;
             save.Save();
+            session = Play.Relaunch();
+            gameData = Play.Resolve<GameData>();
             Assert.Null(session.Click("PlayButton"));
             Assert.Null(session.Click("NewGameButton"));
             Assert.True(session.RunUntil(InGame, 10f));

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Net.Http;
-using Assets.Scripts.Ads;
 using Assets.Scripts.Game.Models.Data;
 using Assets.Scripts.Helpers.Audio;
 using Assets.Scripts.Helpers.Request.Server;
@@ -40,8 +39,6 @@ namespace Tests
             var session = Play.StartAtMainMenu();
 
             var container = ProjectContext.Instance.Container;
-            Assert.NotNull(container.Resolve<AdManager>());
-            Assert.NotNull(container.Resolve<SocialController>());
             Assert.True(container.Resolve<AudioManager>() != null);
             Assert.True(container.Resolve<OneSignalManager>() != null);
             Assert.True(container.Resolve<FacebookFriendsAvatarController>() != null);

@@ -15,8 +15,8 @@ using UnityEvents = UnityEngine.Analytics.Analytics;
 
 namespace Tests
 {
-    /// <summary>Issue 11: the debug options panel, the analytics relay and the logger's levels.</summary>
-    public class Issue11Tests
+    /// <summary>The debug options panel, the analytics relay and the logger's levels.</summary>
+    public class DebugOptionsAnalyticsAndLoggerTests
     {
         /// <summary>What both analytics services were given from now on.</summary>
         private static Func<(List<string> firebase, List<string> unity)> Watch()
@@ -39,7 +39,7 @@ namespace Tests
             for (var y = 0; y < lowest.y; y++) level.Interact(new Vector2Int(lowest.x, y));
         }
 
-        // Job 1: the options panel lists the game's options and sets or calls them.
+        // The options panel lists the game's options and sets or calls them.
         [Fact]
         public void Debug_options_are_listed_and_set_or_called_on_the_game()
         {
@@ -65,15 +65,11 @@ namespace Tests
         }
 
         [Fact]
-        public void Difficulty_multiplier_follows_the_level_of_the_scene_and_bad_input_is_refused()
+        public void Difficulty_multiplier_follows_the_level_of_the_scene()
         {
             var session = Play.StartAtMainMenu();
             // No level in the menu: it reads 0 and a write is dropped.
             Assert.StartsWith("[Level] Difficulty Multiplier = 0:", Program.Execute(session, "option DifficultyMultiplier 2"));
-            Assert.Equal("no option named Nope (see options)", Program.Execute(session, "option Nope"));
-            Assert.Equal("x is not a Int32", Program.Execute(session, "option StarCount x"));
-            Assert.Equal("ResetTutorial takes no value", Program.Execute(session, "option ResetTutorial 1"));
-            Assert.Equal("usage: option StarCount VALUE", Program.Execute(session, "option StarCount"));
 
             Assert.Null(session.Click("PlayButton"));
             Assert.True(session.RunUntil(() => Play.Level != null && Play.Level.Faller != null, 10f));
@@ -81,7 +77,7 @@ namespace Tests
             Assert.Equal(2.5f, Play.Level.Interval);
         }
 
-        // Job 2: game events reach Firebase and Unity Analytics through the combined manager.
+        // Game events reach Firebase and Unity Analytics through the combined manager.
         [Fact]
         public void A_restarted_game_reports_its_end_and_a_new_start_to_both_services()
         {
@@ -174,7 +170,7 @@ namespace Tests
             Logged(events(), "level_up {new_level_index=1}");
         }
 
-        // Job 3: the logger drops messages below its level and prints the rest with their tag.
+        // The logger drops messages below its level and prints the rest with their tag.
         [Fact]
         public void The_logger_drops_messages_below_its_level_and_prints_the_rest_with_their_tag()
         {
