@@ -1,7 +1,7 @@
 // Stand-in for Facebook.Unity.FB (sign-in service): logs in a local test account, answers Graph queries
-// from the stand-in's own data, answers dialogs at once, records every call in FB.Calls;
-// FB.TestLoginOutcome (a test's, or the player's `facebook` command) makes the following logins fail or be cancelled. Callbacks run at once, inside the
-// call. All state (switch included) is dropped when the engine is reset (EngineLoop.Reset).
+// from the stand-in's own data, answers dialogs at once, records every call in FB.Calls; FB.TestLoginOutcome
+// (set by a test or the player's `facebook` command) makes the following logins fail or be cancelled. Callbacks
+// run at once, inside the call. All state (switch included) is dropped when the engine is reset (EngineLoop.Reset).
 using System;
 using System.Collections.Generic;
 using System.Linq;
