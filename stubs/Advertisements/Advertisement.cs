@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Advertisements 3.x (ad service): ready after Initialize, Show completes on the next frame
 // (Finished), banners load and show at once; every show is recorded in Advertisement.Shows as "placement: result".
-// Test-only: Advertisement.TestNotReady makes every placement not ready (Show then fails, banners fail to load).
 // A device without the service: ADS_UNSUPPORTED=1 in the environment makes isSupported false, as in Monetization.
 // State is dropped when the engine is reset (EngineLoop.Reset).
 using System;
@@ -52,15 +51,8 @@ namespace UnityEngine.Advertisements
     {
         private static GameObject _session;
         private static bool _initialized;
-        private static bool _testNotReady;
 
         public static readonly List<string> Shows = new List<string>();
-
-        public static bool TestNotReady
-        {
-            get { Sync(); return _testNotReady; }
-            set { Sync(); _testNotReady = value; }
-        }
 
         public static bool isSupported => System.Environment.GetEnvironmentVariable("ADS_UNSUPPORTED") != "1";
         public static bool isInitialized { get { Sync(); return _initialized; } }
@@ -74,7 +66,7 @@ namespace UnityEngine.Advertisements
 
         public static bool IsReady() => IsReady(null);
 
-        public static bool IsReady(string placementId) => isInitialized && !_testNotReady;
+        public static bool IsReady(string placementId) => isInitialized;
 
         public static void Show(string placementId, ShowOptions showOptions)
         {
@@ -90,9 +82,8 @@ namespace UnityEngine.Advertisements
             private static BannerOptions _shown;
 
             public static bool isLoaded { get { Sync(); return _loaded; } }
-            public static BannerPosition position { get; private set; } = BannerPosition.BOTTOM_CENTER;
 
-            public static void SetPosition(BannerPosition bannerPosition) => position = bannerPosition;
+            public static void SetPosition(BannerPosition bannerPosition) { }
 
             public static void Load(string placementId, BannerLoadOptions options)
             {
@@ -125,7 +116,6 @@ namespace UnityEngine.Advertisements
             {
                 _loaded = false;
                 _shown = null;
-                position = BannerPosition.BOTTOM_CENTER;
             }
         }
 
@@ -135,7 +125,6 @@ namespace UnityEngine.Advertisements
             if (!ReferenceEquals(_session, null))
             {
                 _initialized = false;
-                _testNotReady = false;
                 Shows.Clear();
                 Banner.Reset();
             }

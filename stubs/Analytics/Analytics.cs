@@ -20,8 +20,6 @@ namespace UnityEngine.Analytics
     {
         public static readonly List<string> Events = new List<string>();
 
-        public static AnalyticsResult CustomEvent(string customEventName) => CustomEvent(customEventName, null);
-
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             Events.Add(customEventName + " {" + string.Join(", ", (eventData ?? new Dictionary<string, object>()).Select(p => p.Key + "=" + p.Value)) + "}");

@@ -1,4 +1,4 @@
-// Stand-in for BestHTTP: request methods, request states and the finished-request callback.
+// Stand-in for BestHTTP: request methods and the finished-request callback.
 namespace BestHTTP
 {
     public enum HTTPMethods
@@ -11,18 +11,6 @@ namespace BestHTTP
         Patch,
         Merge,
         Options
-    }
-
-    public enum HTTPRequestStates
-    {
-        Initial,
-        Queued,
-        Processing,
-        Finished,
-        Error,
-        Aborted,
-        ConnectionTimedOut,
-        TimedOut
     }
 
     public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);

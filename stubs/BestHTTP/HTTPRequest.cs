@@ -20,6 +20,7 @@ namespace BestHTTP
 
         private readonly List<KeyValuePair<string, string>> _fields = new List<KeyValuePair<string, string>>();
         private readonly List<KeyValuePair<string, string>> _headers = new List<KeyValuePair<string, string>>();
+        private HTTPResponse _response;
 
         public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, true, false, null) { }
         public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, true, false, callback) { }
@@ -45,9 +46,6 @@ namespace BestHTTP
         public OnRequestFinishedDelegate Callback { get; set; }
         public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(20);
         public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(60);
-        public HTTPRequestStates State { get; internal set; } = HTTPRequestStates.Initial;
-        public HTTPResponse Response { get; private set; }
-        public Exception Exception { get; private set; }
 
         public void AddField(string fieldName, string value) => _fields.Add(new KeyValuePair<string, string>(fieldName, value ?? string.Empty));
 
@@ -55,7 +53,6 @@ namespace BestHTTP
 
         public HTTPRequest Send()
         {
-            State = HTTPRequestStates.Queued;
             var offline = UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable;
             HTTPUpdateDelegator.Enqueue(this, Task.Run(() => SendAsync(offline)));
             return this;
@@ -63,33 +60,25 @@ namespace BestHTTP
 
         internal void Finish()
         {
-            Callback?.Invoke(this, Response);
+            Callback?.Invoke(this, _response);
         }
 
         private async Task SendAsync(bool offline)
         {
-            State = HTTPRequestStates.Processing;
             using var timeout = new CancellationTokenSource(Timeout);
             try
             {
                 if (offline) throw new HttpRequestException("Network is unreachable", new SocketException((int)SocketError.NetworkUnreachable));
                 using var message = BuildMessage();
                 using var answer = await Client.SendAsync(message, HttpCompletionOption.ResponseContentRead, timeout.Token);
-                var headers = new Dictionary<string, List<string>>();
-                foreach (var header in answer.Headers) AddHeaderValues(headers, header.Key, header.Value);
-                foreach (var header in answer.Content.Headers) AddHeaderValues(headers, header.Key, header.Value);
-                if (headers.TryGetValue("set-cookie", out var cookies))
+                if (answer.Headers.TryGetValues("Set-Cookie", out var cookies))
                     foreach (var cookie in cookies) CookieJar.Store(Uri, cookie);
                 var body = await answer.Content.ReadAsByteArrayAsync(timeout.Token);
-                Response = new HTTPResponse((int)answer.StatusCode, answer.ReasonPhrase, headers, body);
-                State = HTTPRequestStates.Finished;
+                _response = new HTTPResponse((int)answer.StatusCode, body);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                Exception = e;
-                State = timeout.IsCancellationRequested ? HTTPRequestStates.TimedOut
-                    : e.InnerException is TimeoutException || e is TimeoutException ? HTTPRequestStates.ConnectionTimedOut
-                    : HTTPRequestStates.Error;
+                // Failed or timed out: the callback gets no response.
             }
         }
 
@@ -120,13 +109,6 @@ namespace BestHTTP
                 form.Add(part);
             }
             return form;
-        }
-
-        private static void AddHeaderValues(Dictionary<string, List<string>> headers, string name, IEnumerable<string> values)
-        {
-            var key = name.ToLowerInvariant();
-            if (!headers.TryGetValue(key, out var list)) headers[key] = list = new List<string>();
-            list.AddRange(values);
         }
 
         private static HttpClient CreateClient()

@@ -1,5 +1,4 @@
-// Stand-in for BestHTTP.HTTPResponse: status, reason phrase, headers and body of a received answer.
-using System.Collections.Generic;
+// Stand-in for BestHTTP.HTTPResponse: status and body of a received answer.
 using System.Text;
 
 namespace BestHTTP
@@ -8,17 +7,13 @@ namespace BestHTTP
     {
         private string _dataAsText;
 
-        public HTTPResponse(int statusCode, string message, Dictionary<string, List<string>> headers, byte[] data)
+        public HTTPResponse(int statusCode, byte[] data)
         {
             StatusCode = statusCode;
-            Message = message;
-            Headers = headers;
             Data = data;
         }
 
         public int StatusCode { get; }
-        public string Message { get; }
-        public Dictionary<string, List<string>> Headers { get; }
         public byte[] Data { get; }
         public string DataAsText => _dataAsText ??= Data == null ? null : Encoding.UTF8.GetString(Data);
     }

@@ -39,7 +39,6 @@ namespace DG.Tweening
             // A new engine (EngineLoop.Reset destroyed the old driver) starts with no tweens.
             _active.Clear();
             var go = new GameObject("[DOTween]");
-            go.hideFlags = HideFlags.HideAndDontSave;
             _driver = go.AddComponent<DOTweenComponent>();
             Object.DontDestroyOnLoad(go);
         }

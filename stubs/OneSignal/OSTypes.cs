@@ -10,7 +10,6 @@ public enum OSNotificationPermission
 
 public class OSPermissionState
 {
-    public bool hasPrompted;
     public OSNotificationPermission status;
 }
 
@@ -24,7 +23,6 @@ public class OSSubscriptionState
 
 public class OSPermissionSubscriptionState
 {
-    public OSPermissionState permissionStatus;
     public OSSubscriptionState subscriptionStatus;
 }
 
@@ -42,16 +40,12 @@ public class OSSubscriptionStateChanges
 
 public class OSNotificationPayload
 {
-    public string notificationID;
-    public string title;
     public string body;
     public Dictionary<string, object> additionalData;
 }
 
 public class OSNotification
 {
-    public bool isAppInFocus;
-    public bool shown;
     public OSNotificationPayload payload;
 }
 

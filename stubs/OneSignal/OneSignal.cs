@@ -1,9 +1,8 @@
-// Stand-in for the OneSignal SDK 2.x (push service): records what it is given (Calls, PostedNotifications),
+// Stand-in for the OneSignal SDK 2.x (push service): records what it is given (Calls),
 // registers this device as a test player once initialised with consent, and raises the permission and
 // subscription observers on the frame after a state change (OneSignalDriver, a hidden frame-loop object).
 // Consent and the subscription setting are kept in PlayerPrefs, as the SDK keeps them on the device.
-// Test-only: TestDeliverNotification hands the game a received or opened notification. State is dropped
-// when the engine is reset (EngineLoop.Reset).
+// State is dropped when the engine is reset (EngineLoop.Reset).
 using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
@@ -44,7 +43,6 @@ public class OneSignal
     }
 
     public static readonly List<string> Calls = new List<string>();
-    public static readonly List<Dictionary<string, object>> PostedNotifications = new List<Dictionary<string, object>>();
 
     private static OneSignalDriver _driver;
     private static UnityBuilder _builder;
@@ -55,14 +53,11 @@ public class OneSignal
 
     public class UnityBuilder
     {
-        internal NotificationReceived received;
-        internal NotificationOpened opened;
-
         public UnityBuilder Settings(Dictionary<string, bool> settings) { Record("Settings " + JsonSerializer.Serialize(settings)); return this; }
         public UnityBuilder SetRequiresUserPrivacyConsent(bool required) { _requiresConsent = required; Record("SetRequiresUserPrivacyConsent " + required); return this; }
         public UnityBuilder InFocusDisplaying(OSInFocusDisplayOption display) { Record("InFocusDisplaying " + display); return this; }
-        public UnityBuilder HandleNotificationReceived(NotificationReceived handler) { received = handler; return this; }
-        public UnityBuilder HandleNotificationOpened(NotificationOpened handler) { opened = handler; return this; }
+        public UnityBuilder HandleNotificationReceived(NotificationReceived handler) { return this; }
+        public UnityBuilder HandleNotificationOpened(NotificationOpened handler) { return this; }
 
         public void EndInit()
         {
@@ -95,7 +90,7 @@ public class OneSignal
     public static OSPermissionSubscriptionState GetPermissionSubscriptionState()
     {
         Sync();
-        return new OSPermissionSubscriptionState { permissionStatus = Copy(_permission), subscriptionStatus = Copy(_subscription) };
+        return new OSPermissionSubscriptionState { subscriptionStatus = Copy(_subscription) };
     }
 
     public static void SetSubscription(bool enable)
@@ -112,27 +107,11 @@ public class OneSignal
             onFailure?.Invoke(new Dictionary<string, object> { { "errors", new List<object> { "This device is not subscribed to push." } } });
             return;
         }
-        PostedNotifications.Add(data);
         var id = "test-notification-" + ++_nextNotificationId;
         onSuccess?.Invoke(new Dictionary<string, object> { { "id", id }, { "recipients", 1 } });
     }
 
     public static void ClearOneSignalNotifications() => Record("ClearOneSignalNotifications");
-
-    public static void TestDeliverNotification(string body, Dictionary<string, object> additionalData, bool opened, string actionId = "__DEFAULT__")
-    {
-        Record("TestDeliverNotification " + body + (opened ? " (opened)" : ""));
-        var notification = new OSNotification
-        {
-            isAppInFocus = !opened,
-            shown = true,
-            payload = new OSNotificationPayload { notificationID = "test-notification-" + ++_nextNotificationId, body = body, additionalData = additionalData },
-        };
-        if (opened)
-            _builder?.opened?.Invoke(new OSNotificationOpenedResult { notification = notification, action = new OSNotificationAction { actionID = actionId } });
-        else
-            _builder?.received?.Invoke(notification);
-    }
 
     internal static void Refresh()
     {
@@ -169,7 +148,6 @@ public class OneSignal
     {
         if (_driver != null) return;
         Calls.Clear();
-        PostedNotifications.Clear();
         _permissionObserver = null;
         _subscriptionObserver = null;
         _builder = null;
@@ -182,7 +160,7 @@ public class OneSignal
         _driver = go.AddComponent<OneSignalDriver>();
     }
 
-    private static OSPermissionState Copy(OSPermissionState s) => new OSPermissionState { hasPrompted = s.hasPrompted, status = s.status };
+    private static OSPermissionState Copy(OSPermissionState s) => new OSPermissionState { status = s.status };
 
     private static OSSubscriptionState Copy(OSSubscriptionState s) => new OSSubscriptionState
     {

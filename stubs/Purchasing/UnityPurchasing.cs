@@ -1,7 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing, billing service): the store initializes at once with the
 // configured products (price "$0.99"); a purchase answers unpaid (OnPurchaseFailed, PaymentDeclined) unless a
-// test sets UnityPurchasing.TestPaid, then ProcessPurchase runs. Callbacks run at once, inside the call; every
-// purchase is recorded in UnityPurchasing.Calls. State (switch included) is dropped when the engine is reset.
+// test sets UnityPurchasing.TestPaid, then ProcessPurchase runs. Callbacks run at once, inside the call.
+// State (switch included) is dropped when the engine is reset.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,10 +64,9 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        public ProductDefinition(string id, ProductType type) { this.id = id; }
 
         public string id { get; }
-        public ProductType type { get; }
     }
 
     public class ProductMetadata
@@ -125,8 +124,6 @@ namespace UnityEngine.Purchasing
         private static GameObject _session;
         private static bool _testPaid;
 
-        public static readonly List<string> Calls = new List<string>();
-
         // Test-only: purchases are paid while this is set.
         public static bool TestPaid
         {
@@ -147,7 +144,6 @@ namespace UnityEngine.Purchasing
             if (!ReferenceEquals(_session, null))
             {
                 _testPaid = false;
-                Calls.Clear();
             }
             _session = new GameObject("[UnityPurchasing]");
             Object.DontDestroyOnLoad(_session);
@@ -164,7 +160,6 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(Product product)
             {
                 var paid = TestPaid;
-                Calls.Add("InitiatePurchase " + product.definition.id + ": " + (paid ? "paid" : "unpaid"));
                 if (paid)
                     _listener.ProcessPurchase(new PurchaseEventArgs(product));
                 else

@@ -14,13 +14,11 @@ namespace SRDebugger.Services
     public interface IDebugService
     {
         void AddOptionContainer(object container);
-        void RemoveOptionContainer(object container);
     }
 
     public interface IOptionsService
     {
         ICollection<OptionDefinition> Options { get; }
-        void Scan(object obj);
     }
 
     public interface IConsoleService
@@ -41,8 +39,6 @@ namespace SRDebugger.Services
         public ICollection<OptionDefinition> Options => _options;
 
         public void AddOptionContainer(object container) => Scan(container);
-
-        public void RemoveOptionContainer(object container) => _options.RemoveAll(o => o.Container == container);
 
         /// <summary>Public properties and parameterless methods with a Category: categories as declared, highest Sort first in each.</summary>
         public void Scan(object obj)
@@ -82,7 +78,6 @@ namespace SRDebugger
         public string Name { get; }
         public string Category { get; }
         public int SortPriority { get; }
-        public bool IsProperty => _member is PropertyInfo;
         public bool IsMethod => _member is MethodInfo;
         public Type PropertyType => (_member as PropertyInfo)?.PropertyType;
 

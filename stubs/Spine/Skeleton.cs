@@ -1,4 +1,4 @@
-// Stand-in for Spine's runtime data (Spine): animations as names with a duration, skeleton data, skeletons and slots with colours.
+// Stand-in for Spine's runtime data (Spine): animations as names with a duration, skeleton data, skeletons, and slots with colours.
 using System.Collections.Generic;
 
 namespace Spine
@@ -57,17 +57,12 @@ namespace Spine
 
     public class Skeleton
     {
-        public float r = 1f, g = 1f, b = 1f, a = 1f;
-
         public Skeleton(SkeletonData data)
         {
-            Data = data;
             foreach (var slotData in data.Slots) Slots.Add(new Slot(slotData));
         }
 
-        public SkeletonData Data { get; }
         public List<Slot> Slots { get; } = new List<Slot>();
-        internal object owner;
     }
 }
 
@@ -86,7 +81,6 @@ namespace Spine.Unity
 
         public static void SetColor(this Skeleton skeleton, Color color)
         {
-            skeleton.r = color.r; skeleton.g = color.g; skeleton.b = color.b; skeleton.a = color.a;
         }
     }
 }

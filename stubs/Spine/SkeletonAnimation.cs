@@ -23,7 +23,7 @@ namespace Spine.Unity
         {
             if (state != null && state.owner == owner) return;
             var data = asset != null ? asset.GetSkeletonData(true) : new SkeletonData(null, null, 1f);
-            skeleton = new Skeleton(data) { owner = owner };
+            skeleton = new Skeleton(data);
             state = new AnimationState(data) { owner = owner };
             if (!string.IsNullOrEmpty(startingAnimation)) state.SetAnimation(0, startingAnimation, loop);
         }

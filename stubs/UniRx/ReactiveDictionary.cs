@@ -8,13 +8,11 @@ namespace UniRx
     public struct DictionaryReplaceEvent<TKey, TValue>
     {
         public TKey Key { get; }
-        public TValue OldValue { get; }
         public TValue NewValue { get; }
 
         public DictionaryReplaceEvent(TKey key, TValue oldValue, TValue newValue)
         {
             Key = key;
-            OldValue = oldValue;
             NewValue = newValue;
         }
     }

@@ -1,21 +1,9 @@
-// Stand-in for UnityEngine.Application: an Android phone build; OpenURL only records the address.
+// Stand-in for UnityEngine.Application: a phone build; OpenURL only records the address.
 using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
-    }
-
     public enum NetworkReachability
     {
         NotReachable,
@@ -31,7 +19,6 @@ namespace UnityEngine
         public static int targetFrameRate { get; set; } = -1;
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.raldadex.pliq";
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static NetworkReachability internetReachability { get; private set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static void OpenURL(string url)

@@ -29,7 +29,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
 
         public bool isPlaying => _playing && !_paused && clip != null && (loop || Elapsed < clip.length);
 
@@ -65,9 +64,5 @@ namespace UnityEngine
             _paused = false;
             _startTime = Time.unscaledTime - _pausedElapsed / Mathf.Max(Mathf.Abs(pitch), 0.0001f);
         }
-
-        // Fire-and-forget sounds do not change the source's own clip or state.
-        public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

@@ -16,8 +16,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
         public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -98,7 +96,7 @@ namespace UnityEngine
         {
             _touches = _touches
                 .Where(t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
-                .Select(t => { t.phase = TouchPhase.Stationary; t.deltaPosition = Vector2.zero; return t; })
+                .Select(t => { t.phase = TouchPhase.Stationary; return t; })
                 .ToArray();
             _prevMouseHeld = _mouseHeld;
         }

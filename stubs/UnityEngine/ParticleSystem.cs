@@ -39,8 +39,6 @@ namespace UnityEngine
             if (withChildren) ForChildren(p => p.Stop(false, stopBehavior));
         }
 
-        public void Clear() { }
-
         private void ForChildren(System.Action<ParticleSystem> action)
         {
             foreach (var p in GetComponentsInChildren<ParticleSystem>(true))

@@ -6,7 +6,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
         public static float dpi { get; set; } = 480f;
-        public static bool fullScreen { get; set; } = true;
 
         // The area not covered by a notch: the whole screen unless the player sets one.
         public static Rect safeArea

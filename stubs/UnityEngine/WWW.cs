@@ -7,17 +7,13 @@ namespace UnityEngine
     {
         public WWW(string url)
         {
-            this.url = url;
             LocalHttp.Get(url, out _, out var body, out var err);
             bytes = body ?? new byte[0];
             error = err;
         }
 
-        public string url { get; }
         public byte[] bytes { get; }
         public string error { get; }
-        public bool isDone => true;
-        public string text => System.Text.Encoding.UTF8.GetString(bytes);
         public Texture2D texture => error == null ? LocalHttp.DecodeImage(bytes) : null;
 
         public override bool keepWaiting => false;

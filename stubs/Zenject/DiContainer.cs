@@ -15,23 +15,19 @@ namespace Zenject
         }
     }
 
-    // What is being injected: the container asked and the type of the object receiving the value
-    // (null for a plain Resolve).
+    // What is being injected: the type of the object receiving the value (null for a plain Resolve).
     public class InjectContext
     {
         public InjectContext(DiContainer container, Type objectType)
         {
-            Container = container;
             ObjectType = objectType;
         }
 
-        public DiContainer Container { get; private set; }
         public Type ObjectType { get; private set; }
     }
 
     internal class Binding
     {
-        public DiContainer Owner;
         public Type Contract;
         public bool HasInstance;
         public object Instance;
@@ -158,7 +154,6 @@ namespace Zenject
 
         private Binding Add(Binding binding)
         {
-            binding.Owner = this;
             _bindings.Add(binding);
             return binding;
         }

@@ -27,10 +27,6 @@ namespace Boomlagoon.JSON
         public bool Boolean { get; set; }
 
         public static implicit operator JSONValue(string str) => new JSONValue(str);
-        public static implicit operator JSONValue(double number) => new JSONValue(number);
-        public static implicit operator JSONValue(JSONObject obj) => new JSONValue(obj);
-        public static implicit operator JSONValue(JSONArray array) => new JSONValue(array);
-        public static implicit operator JSONValue(bool boolean) => new JSONValue(boolean);
 
         public override string ToString()
         {
@@ -71,14 +67,6 @@ namespace Boomlagoon.JSON
     public class JSONArray : IEnumerable<JSONValue>
     {
         private readonly List<JSONValue> _values = new List<JSONValue>();
-
-        public JSONValue this[int index]
-        {
-            get => _values[index];
-            set => _values[index] = value;
-        }
-
-        public int Length => _values.Count;
 
         public void Add(JSONValue value) => _values.Add(value);
 

@@ -129,7 +129,6 @@ namespace Facebook.Unity
                     { "permissions", string.Join(",", token.Permissions) },
                     { "granted_permissions", string.Join(",", token.Permissions) },
                 });
-                result.AccessToken = token;
             }
             callback?.Invoke(result);
         }
@@ -144,7 +143,6 @@ namespace Facebook.Unity
             {
                 var recipients = to?.ToList() ?? new List<string>();
                 result = Result.Ok(new Dictionary<string, object> { { "request", TestGraph.NewId() }, { "to", string.Join(",", recipients) } });
-                result.To = recipients;
             }
             callback?.Invoke(result);
         }

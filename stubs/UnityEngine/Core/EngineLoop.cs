@@ -254,10 +254,6 @@ namespace UnityEngine
         }
 
         internal static void StopCoroutine(Coroutine c) { if (c != null) c.finished = true; }
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var c in _coroutines) if (c.owner == (object)owner && c.root == routine) c.finished = true;
-        }
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (var c in _coroutines) if (c.owner == (object)owner) c.finished = true;
@@ -412,13 +408,12 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;
         internal int waitFrame;
         internal float waitStart;
         internal bool finished;
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; root = routine; stack.Push(routine); }
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
     }
 
     public sealed class WaitForSeconds : YieldInstruction
@@ -447,8 +442,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
     }

@@ -44,15 +44,12 @@ namespace UnityEngine.SceneManagement
         internal static SceneData SceneForNewObjects => _building ?? _active;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         /// <summary>Stand-in only: adds a scene to the build list; build creates its objects.</summary>
         public static void RegisterScene(string name, Action build) => _buildList.Add((name, build));
 
         public static Scene GetActiveScene() => new Scene(_active);
-        public static Scene GetSceneByName(string name) => new Scene(_loaded.FirstOrDefault(s => s.name == name));
 
-        public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(name, mode);
         public static void LoadScene(int index, LoadSceneMode mode = LoadSceneMode.Single) => LoadSceneAsync(index, mode);
         public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single) =>
             LoadSceneAsync(_buildList.FindIndex(s => s.name == name), mode, name);
@@ -78,7 +75,6 @@ namespace UnityEngine.SceneManagement
             _pending.Add((op, () => Unload(scene.data)));
             return op;
         }
-        public static AsyncOperation UnloadSceneAsync(string name) => UnloadSceneAsync(GetSceneByName(name));
 
         internal static void ProcessPending()
         {
@@ -111,7 +107,6 @@ namespace UnityEngine.SceneManagement
             data.loaded = false;
             _loaded.Remove(data);
             if (_active == data) _active = _loaded.LastOrDefault() ?? NewUntitled();
-            sceneUnloaded?.Invoke(new Scene(data));
         }
 
         private static SceneData NewUntitled() => new SceneData { name = "", buildIndex = -1, loaded = true };

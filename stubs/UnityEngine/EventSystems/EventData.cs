@@ -7,29 +7,20 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem)
         {
-            this.eventSystem = eventSystem;
         }
-
-        public EventSystem eventSystem { get; }
-        public bool used { get; private set; }
-
-        public void Use() => used = true;
     }
 
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
         public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
 
@@ -44,8 +35,5 @@ namespace UnityEngine.EventSystems
         public int index { get; set; }
         public int depth { get; set; }
         public int sortingOrder { get; set; }
-        public Vector2 screenPosition { get; set; }
-
-        public bool isValid => module != null && gameObject != null;
     }
 }

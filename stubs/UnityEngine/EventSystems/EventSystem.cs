@@ -40,8 +40,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public void SetSelectedGameObject(GameObject selected) => _selected = selected;
-
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => _selected = selected;
 
         // Topmost first: overlay canvases by sorting order, then camera canvases, then draw order.
@@ -100,7 +98,7 @@ namespace UnityEngine.EventSystems
         private void ProcessPointer(int id, Vector2 position, bool pressed, bool released)
         {
             if (!_pointers.TryGetValue(id, out var e))
-                _pointers[id] = e = new PointerEventData(this) { pointerId = id, position = position };
+                _pointers[id] = e = new PointerEventData(this) { position = position };
             e.delta = position - e.position;
             e.position = position;
 
@@ -116,13 +114,11 @@ namespace UnityEngine.EventSystems
                 e.delta = Vector2.zero;
                 e.dragging = false;
                 e.pressPosition = position;
-                e.pointerPressRaycast = e.pointerCurrentRaycast;
 
                 var selectable = Handler<Selectable>(over);
                 if (selectable != _selected) SetSelectedGameObject(null, e);
 
                 e.pointerPress = ExecuteHierarchy<IPointerDownHandler>(over, h => h.OnPointerDown(e)) ?? Handler<IPointerClickHandler>(over);
-                e.rawPointerPress = over;
                 e.pointerDrag = Handler<IDragHandler>(over);
             }
 
@@ -135,7 +131,6 @@ namespace UnityEngine.EventSystems
                     Execute<IEndDragHandler>(e.pointerDrag, h => h.OnEndDrag(e));
                 e.eligibleForClick = false;
                 e.pointerPress = null;
-                e.rawPointerPress = null;
                 e.pointerDrag = null;
                 e.dragging = false;
                 if (id != MouseId) EnterAndExit(e, null);
@@ -154,7 +149,6 @@ namespace UnityEngine.EventSystems
                         Execute<IPointerUpHandler>(e.pointerPress, h => h.OnPointerUp(e));
                         e.eligibleForClick = false;
                         e.pointerPress = null;
-                        e.rawPointerPress = null;
                     }
                     Execute<IDragHandler>(e.pointerDrag, h => h.OnDrag(e));
                 }

@@ -13,8 +13,6 @@ namespace UnityEngine.EventSystems
     {
         internal static readonly List<BaseRaycaster> All = new List<BaseRaycaster>();
 
-        public abstract Camera eventCamera { get; }
-
         // Overlay canvases come before camera canvases: higher priority first.
         public virtual int sortOrderPriority => int.MinValue;
 

@@ -8,9 +8,6 @@ namespace UnityEngine.Networking
     {
         public string url { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public long responseCode { get; private set; }
-        public string error { get; private set; }
-        public bool isDone { get; private set; }
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
 
@@ -19,14 +16,11 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            LocalHttp.Get(url, out var status, out var body, out var err);
-            responseCode = status;
-            error = err;
+            LocalHttp.Get(url, out var status, out var body, out _);
             isNetworkError = status == 0;
             isHttpError = status >= 400;
             if (downloadHandler != null) downloadHandler.Receive(body);
-            isDone = true;
-            var operation = new UnityWebRequestAsyncOperation { webRequest = this };
+            var operation = new UnityWebRequestAsyncOperation();
             operation.Complete();
             return operation;
         }
@@ -36,7 +30,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     public static class UnityWebRequestTexture

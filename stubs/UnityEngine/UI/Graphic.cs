@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI graphics (Graphic, MaskableGraphic, Image, RawImage, Text): they hold what they would draw and can be hit by the GraphicRaycaster.
+// Stand-in for UnityEngine.UI graphics (Graphic, MaskableGraphic, Image, Text): they hold what they would draw and can be hit by the GraphicRaycaster.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -28,19 +28,11 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-
         [SerializeField] private Sprite m_Sprite;
         private float _fillAmount = 1f;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-        public Type type { get; set; }
         public float fillAmount { get => _fillAmount; set => _fillAmount = Mathf.Clamp01(value); }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public class Text : MaskableGraphic

@@ -10,8 +10,6 @@ namespace UnityEngine.UI
     {
         private Canvas Canvas => GetComponent<Canvas>();
 
-        public override Camera eventCamera => Canvas != null ? Canvas.EventCamera : null;
-
         public override int sortOrderPriority =>
             Canvas != null && Canvas.renderMode == RenderMode.ScreenSpaceOverlay ? Canvas.sortingOrder : int.MinValue;
 
@@ -43,8 +41,7 @@ namespace UnityEngine.UI
                     distance = hit.distance,
                     index = resultAppendList.Count,
                     depth = hit.depth,
-                    sortingOrder = canvas.sortingOrder,
-                    screenPosition = position
+                    sortingOrder = canvas.sortingOrder
                 });
         }
 

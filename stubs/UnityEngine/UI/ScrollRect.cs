@@ -11,8 +11,6 @@ namespace UnityEngine.UI
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
 
         public float horizontalNormalizedPosition
         {

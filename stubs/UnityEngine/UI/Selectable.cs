@@ -8,11 +8,8 @@ namespace UnityEngine.UI
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
-        [SerializeField] private Graphic m_TargetGraphic;
-
         public bool interactable { get; set; } = true;
         public Transition transition { get; set; } = Transition.ColorTint;
-        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
 
         // Interactable, and no CanvasGroup above says otherwise.
         public virtual bool IsInteractable() => interactable && CanvasGroup.Allows(transform, g => g.interactable);
