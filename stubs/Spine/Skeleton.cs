@@ -1,4 +1,4 @@
-// Stand-in for Spine's runtime data (Spine): animations as names with a duration, skeleton data, skeletons, and slots with colours.
+// Stand-in for Spine's runtime data (Spine): animations as names with a duration, skeleton data, skeletons and slots with colours.
 using System.Collections.Generic;
 
 namespace Spine
