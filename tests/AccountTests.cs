@@ -258,6 +258,12 @@ namespace Tests
             Assert.Null(Session.FindButton("FacebookLoginButton"));
             Assert.True(Shown<ChangeUserNameView>());
             Assert.Empty(EngineLoop.Exceptions);
+
+            // A later run keeps the login, as the SDK does on a device, and takes the friends up again.
+            var later = Play.Relaunch();
+            Assert.True(later.RunUntil(() => Play.Resolve<SocialController>().FacebookFriendsWhoPlayGameList.Count == 3, 5f));
+            Assert.DoesNotContain(FB.Calls, c => c.StartsWith("LogIn"));
+            Assert.Null(Session.FindButton("FacebookLoginButton"));
         }
 
         [Fact]

@@ -1,10 +1,14 @@
 // Stand-in for Facebook.Unity.FB (sign-in service): logs in a local test account, answers Graph queries
 // from the stand-in's own data, answers dialogs at once, records every call in FB.Calls; FB.TestLoginOutcome
 // (set by a test or the player's `facebook` command) makes the following logins fail or be cancelled. Callbacks
-// run at once, inside the call. All state (switch included) is dropped when the engine is reset (EngineLoop.Reset).
+// run at once, inside the call. The login is kept between runs, as the SDK keeps it on a device, in a file beside
+// the player's preferences (PLAYERPREFS_FILE + ".facebook.json"): FB.Init restores it, FB.LogOut forgets it.
+// All other state (switch included) is dropped when the engine is reset (EngineLoop.Reset).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -34,6 +38,11 @@ namespace Facebook.Unity
         {
             Record("Init");
             _initialized = true;
+            if (File.Exists(KeptLoginFile))
+            {
+                var kept = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(KeptLoginFile));
+                AccessToken.CurrentAccessToken = new AccessToken(kept["access_token"], kept["user_id"], kept["permissions"].Split(','));
+            }
             onInitComplete?.Invoke();
         }
 
@@ -49,6 +58,7 @@ namespace Facebook.Unity
         {
             Record("LogOut");
             AccessToken.CurrentAccessToken = null;
+            File.Delete(KeptLoginFile);
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
@@ -122,13 +132,15 @@ namespace Facebook.Unity
                 granted.AddRange(asked);
                 var token = new AccessToken("TEST-TOKEN-" + TestGraph.NewId(), TestGraph.UserId, granted.Distinct().ToList());
                 AccessToken.CurrentAccessToken = token;
-                result = Result.Ok(new Dictionary<string, object>
+                var login = new Dictionary<string, object>
                 {
                     { "access_token", token.TokenString },
                     { "user_id", token.UserId },
                     { "permissions", string.Join(",", token.Permissions) },
-                    { "granted_permissions", string.Join(",", token.Permissions) },
-                });
+                };
+                File.WriteAllText(KeptLoginFile, JsonConvert.SerializeObject(login));
+                login["granted_permissions"] = login["permissions"];
+                result = Result.Ok(login);
             }
             callback?.Invoke(result);
         }
@@ -149,6 +161,8 @@ namespace Facebook.Unity
 
         private static Result Share() =>
             Result.Ok(new Dictionary<string, object> { { "post_id", TestGraph.UserId + "_" + TestGraph.NewId() } });
+
+        private static string KeptLoginFile => PlayerPrefs.FilePath + ".facebook.json";
 
         private static void Record(string call)
         {

@@ -166,6 +166,8 @@ namespace Assets.Scripts.Helpers.Request.Server
           return;
         }
 
+        // A Facebook login kept from an earlier run is taken up once the server login is done.
+        LoginCompleted += FacebookLoginAfterLogin;
         LoginUser(GetUserId());
 
         return;
@@ -619,6 +621,12 @@ namespace Assets.Scripts.Helpers.Request.Server
       {
         _socialController.LoginWithFacebook(null);
       }
+    }
+
+    private void FacebookLoginAfterLogin(bool isLogin)
+    {
+      LoginCompleted -= FacebookLoginAfterLogin;
+      FacebookLogin();
     }
 
     private void OverrideFacebookUser()
