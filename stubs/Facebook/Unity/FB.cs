@@ -137,9 +137,9 @@ namespace Facebook.Unity
                     { "access_token", token.TokenString },
                     { "user_id", token.UserId },
                     { "permissions", string.Join(",", token.Permissions) },
+                    { "granted_permissions", string.Join(",", token.Permissions) },
                 };
                 File.WriteAllText(KeptLoginFile, JsonConvert.SerializeObject(login));
-                login["granted_permissions"] = login["permissions"];
                 result = Result.Ok(login);
             }
             callback?.Invoke(result);
