@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Assets.Scripts.Data;
@@ -226,11 +227,28 @@ namespace Tests
             session.Wait(0.5f);
             Assert.Equal(1, Count(log, "/ranking/getGeneralLeaderboard"));
 
-            PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", DateTime.Now.AddMinutes(-6).ToString());
-            list = null;
-            rankings.GetGlobalRanking((type, loaded, l) => list = l);
-            Assert.True(session.RunUntil(() => list != null, 5f));
-            Assert.Equal(2, Count(log, "/ranking/getGeneralLeaderboard"));
+            PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", DateTime.Now.AddMinutes(-6).ToString(CultureInfo.InvariantCulture));
+            // The time of this request is kept on a Korean device; the device then turns English.
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("ko-KR");
+                list = null;
+                rankings.GetGlobalRanking((type, loaded, l) => list = l);
+                Assert.True(session.RunUntil(() => list != null, 5f));
+                session.Wait(0.5f);
+                Assert.Equal(2, Count(log, "/ranking/getGeneralLeaderboard"));
+
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                list = null;
+                rankings.GetGlobalRanking((type, loaded, l) => list = l);
+                Assert.NotNull(list);
+                Assert.Equal(2, Count(log, "/ranking/getGeneralLeaderboard"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         private const string FacebookId = "100000000000001";
@@ -264,6 +282,15 @@ namespace Tests
             Assert.True(later.RunUntil(() => Play.Resolve<SocialController>().FacebookFriendsWhoPlayGameList.Count == 3, 5f));
             Assert.DoesNotContain(FB.Calls, c => c.StartsWith("LogIn"));
             Assert.Null(Session.FindButton("FacebookLoginButton"));
+
+            // With the kept login gone and the start's login cancelled, a login from the menu finds the Facebook id
+            // kept on the device and links it on the server once more, besides the link of every login.
+            var links = Count(log, "/user/facebookOverride");
+            System.IO.File.Delete(PlayerPrefs.FilePath + ".facebook.json");
+            var third = Play.Relaunch(beforeCommon: () => FB.TestLoginOutcome = TestLoginOutcome.Cancel);
+            Assert.Null(Program.Execute(third, "facebook succeed"));
+            Assert.Null(third.Click("FacebookLoginButton"));
+            Assert.True(third.RunUntil(() => Count(log, "/user/facebookOverride") == links + 2, 5f));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Data;
@@ -226,6 +227,15 @@ namespace Tests
             Assert.True(Subscribed());
             Click(session, "PauseButton");
             Assert.True(Toggle("NotificationToggle"));
+
+            // A push scheduled from the debug panel on a German device is sent for two minutes on, in the invariant form.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Null(Program.Execute(session, "option ScheduleNotification")); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            var post = System.Text.Json.JsonDocument.Parse(OneSignal.Calls.Last(c => c.StartsWith("PostNotification ")).Substring("PostNotification ".Length));
+            var sendAfter = System.DateTime.Parse(post.RootElement.GetProperty("send_after").GetString(), CultureInfo.InvariantCulture);
+            Assert.InRange((sendAfter - System.DateTime.UtcNow).TotalSeconds, 60, 180);
         }
 
         [Fact]

@@ -91,6 +91,14 @@ namespace Tests
             Assert.Same(top, grid[1, 2]);
             Assert.Equal(new Vector2Int(1, 2), top.GridIndex);
 
+            // Empty cells hold null: one counts as a space, and a block shifts into one.
+            grid[1, 0] = null;
+            grid[0, 2] = null;
+            Assert.Equal(1, grid.FindClosedColumnWithMostSpaces(0, 2, 2));
+            Assert.True(grid.Shift(Vector2Int.down, new List<Vector2Int> { new Vector2Int(1, 1) }));
+            Assert.Equal(new Vector2Int(1, 0), grid[1, 0].GridIndex);
+            Assert.Null(grid[1, 1]);
+
             var islands = GameGrid<Block>.SplitIslands(new List<Vector2Int>
                 { new Vector2Int(0, 2), new Vector2Int(0, 0), new Vector2Int(0, 1), new Vector2Int(2, 0) });
             Assert.Equal(2, islands.Count);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Assets.Scripts.Game.Controllers;
 using Assets.Scripts.Helpers.Request;
@@ -308,13 +309,12 @@ namespace Assets.Scripts.Data
                     {
                         // On first run the timestamp is seeded one day in the past. That forces a
                         // request unless the frequency is at least 1440 minutes.
-                        PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.AddDays(-1).ToString());
+                        PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.AddDays(-1).ToString(CultureInfo.InvariantCulture));
                     }
 
-                    // The timestamp is written with ToString and read back with DateTime.Parse,
-                    // both using the current culture. A change of device culture between the write
-                    // and the read can make the Parse call throw.
-                    var lastGlobalTime = DateTime.Parse(PlayerPrefs.GetString("GlobalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString()));
+                    // The timestamp is written and read back in the invariant culture, so a change
+                    // of device culture between the write and the read does not matter.
+                    var lastGlobalTime = DateTime.Parse(PlayerPrefs.GetString("GlobalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
                     // The elapsed time is measured from DateTime.Now, while the stored time comes
                     // from PliqUtils.CurrentTime. The two clocks must agree for the interval to
                     // mean anything.
@@ -325,10 +325,10 @@ namespace Assets.Scripts.Data
                 case RankingTypes.GlobalFacebook:
                     if (!PlayerPrefs.HasKey("FacebookRanking_LastShowTime_{0}_{1}"))
                     {
-                        PlayerPrefs.SetString("FacebookRanking_LastShowTime_{0}_{1}", PliqUtils.CurrentTime.AddDays(-1).ToString());
+                        PlayerPrefs.SetString("FacebookRanking_LastShowTime_{0}_{1}", PliqUtils.CurrentTime.AddDays(-1).ToString(CultureInfo.InvariantCulture));
                     }
 
-                    var lastFbTime = DateTime.Parse(PlayerPrefs.GetString("FacebookRanking_LastShowTime_{0}_{1}", PliqUtils.CurrentTime.ToString()));
+                    var lastFbTime = DateTime.Parse(PlayerPrefs.GetString("FacebookRanking_LastShowTime_{0}_{1}", PliqUtils.CurrentTime.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
                     var timeSinceFbLastRequested = DateTime.Now.Subtract(lastFbTime);
                     minutes = timeSinceFbLastRequested.TotalMinutes;
                     break;
@@ -533,10 +533,10 @@ namespace Assets.Scripts.Data
             // the first call requests from the server.
             if (!PlayerPrefs.HasKey("LocalRanking_LastShowTime_{0}"))
             {
-                PlayerPrefs.SetString("LocalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.AddDays(-1).ToString());
+                PlayerPrefs.SetString("LocalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.AddDays(-1).ToString(CultureInfo.InvariantCulture));
             }
 
-            var lastTime = DateTime.Parse(PlayerPrefs.GetString("LocalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString()));
+            var lastTime = DateTime.Parse(PlayerPrefs.GetString("LocalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
             var timeSinceLastRequested = DateTime.Now.Subtract(lastTime);
             var minutes = timeSinceLastRequested.TotalMinutes;
             var frequency = _gameConfigManager.gameConfig.rankingUpdateFrequency;
@@ -707,7 +707,7 @@ namespace Assets.Scripts.Data
             // These key strings, including the braces, are used literally and must match the load
             // and check methods exactly, or the cache is never found.
             PlayerPrefs.SetString("GlobalRanking_{0}", json);
-            PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString());
+            PlayerPrefs.SetString("GlobalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString(CultureInfo.InvariantCulture));
         }
 
         private void SaveFacebookRankingData()
@@ -724,7 +724,7 @@ namespace Assets.Scripts.Data
             string json = JsonMapper.ToJson(_facebookRankingList);
 
             PlayerPrefs.SetString("FacebookRanking", json);
-            PlayerPrefs.SetString("FacebookRanking_LastShowTime_{0}_{1}", PliqUtils.CurrentTime.ToString());
+            PlayerPrefs.SetString("FacebookRanking_LastShowTime_{0}_{1}", PliqUtils.CurrentTime.ToString(CultureInfo.InvariantCulture));
         }
 
         private void SaveLocalRankingData()
@@ -734,7 +734,7 @@ namespace Assets.Scripts.Data
             string json = JsonMapper.ToJson(_localRankingList);
 
             PlayerPrefs.SetString("LocalRanking_{0}", json);
-            PlayerPrefs.SetString("LocalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString());
+            PlayerPrefs.SetString("LocalRanking_LastShowTime_{0}", PliqUtils.CurrentTime.ToString(CultureInfo.InvariantCulture));
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Assets.Plugins.Raldadex.Extensions;
 using Assets.Scripts.Game.Views.UI.MainMenu;
 using Assets.Scripts.Helpers.Request.Notification;
@@ -408,7 +409,7 @@ namespace Assets.Scripts.Notification
             {
                 {"contents", new Dictionary<string, string> {{"en", message}}},
                 { "include_player_ids", new List<string>{PushUserId} },
-                {"send_after", DateTime.Now.ToUniversalTime().AddSeconds(delay.TotalSeconds).ToString("U")}
+                {"send_after", DateTime.Now.ToUniversalTime().AddSeconds(delay.TotalSeconds).ToString("U", CultureInfo.InvariantCulture)}
             };
             SendPushNotification(notificationData, actionToInvoke);
         }
@@ -427,7 +428,7 @@ namespace Assets.Scripts.Notification
             {
                 { "template_id", templateId },
                 { "include_player_ids", new List<string>{ PushUserId } },
-                { "send_after", notificationDelay.ToUniversalTime().AddSeconds(delay.TotalSeconds).ToString("U") }
+                { "send_after", notificationDelay.ToUniversalTime().AddSeconds(delay.TotalSeconds).ToString("U", CultureInfo.InvariantCulture) }
             };
             SendPushNotification(notificationData, actionToInvoke);
         }

@@ -5,6 +5,7 @@ using Facebook.MiniJSON;
 using Facebook.Unity;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -153,14 +154,14 @@ namespace Assets.Scripts.Social
             CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, string.Format("ShareAction Sharing Type -> {0}", CurrentFacebookShareType), "SocialController");
             // Without publish permission, a refused request blocks new prompts for more than three
             // whole days. Example: asked 3 days 20 hours ago gives Days = 3, which is not > 3, so
-            // the share is dropped without a completion event.
+            // the share ends at once as failed.
             if (!FacebookUserHasPublishPermission)
             {
                 if (PlayerPrefs.HasKey("PermissionAskedDate"))
                 {
-                    // Parsed with the current culture, matching how DateTime.ToString wrote it; a
-                    // culture change between writing and reading can make this throw.
-                    DateTime permAskedDate = DateTime.Parse(PlayerPrefs.GetString("PermissionAskedDate"));
+                    // Written and parsed in the invariant culture, so a culture change between
+                    // writing and reading does not matter.
+                    DateTime permAskedDate = DateTime.Parse(PlayerPrefs.GetString("PermissionAskedDate"), CultureInfo.InvariantCulture);
                     int dayPassed = DateTime.UtcNow.Subtract(permAskedDate).Days;
                     if (dayPassed > 3)
                     {
@@ -169,6 +170,7 @@ namespace Assets.Scripts.Social
                     else
                     {
                         CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Info, string.Format("ShareAction Already Asked -> {0} day ago", dayPassed), "SocialController");
+                        FireFacebookShareCompleted(false, string.Empty, CurrentFacebookShareType);
                         return;
                     }
                 }
@@ -179,7 +181,8 @@ namespace Assets.Scripts.Social
                     {
                         // The date is recorded only on refusal, so a successful grant never starts
                         // the waiting period.
-                        PlayerPrefs.SetString("PermissionAskedDate", DateTime.UtcNow.ToString());
+                        PlayerPrefs.SetString("PermissionAskedDate", DateTime.UtcNow.ToString(CultureInfo.InvariantCulture));
+                        FireFacebookShareCompleted(false, string.Empty, CurrentFacebookShareType);
                     }
                     else
                     {

@@ -9,6 +9,7 @@ using Assets.Scripts.Helpers.Utility;
 using Assets.Scripts.Payment;
 using Assets.Scripts.Social;
 using System;
+using System.Globalization;
 using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -309,7 +310,7 @@ namespace Assets.Scripts.Game.Controllers
 
             string key = "FacebookRanking_LastShowTime_{0}_{1}";
             // The last show time is stored as one day before now.
-            PlayerPrefs.SetString(key, PliqUtils.CurrentTime.AddDays(-1).ToString());
+            PlayerPrefs.SetString(key, PliqUtils.CurrentTime.AddDays(-1).ToString(CultureInfo.InvariantCulture));
 
             _socialController.GetFriends();
         }

@@ -37,8 +37,9 @@ namespace Assets.Scripts.Game.Controllers
                 Skeleton2.AnimationState.SetAnimation(0, Animation, false).Complete += (e => DoAfter.Invoke());
             };
             entry.TimeScale = 0;
-            // Rescales the camera for the screen's aspect against 16:9; at exactly 16:9 the size
-            // is unchanged, and on a 4:3 screen it becomes 0.75 times 16/9 larger.
+            // Rescales the camera for the screen's aspect against a 9:16 portrait screen: at exactly
+            // 9:16 the size is unchanged, and a wider screen gets a smaller size, so the width seen
+            // stays the same.
             cam.orthographicSize = cam.orthographicSize / (16f/9f * cam.aspect);
             OriginalLogo.DOFade(0, 0.15f);
 

@@ -14,8 +14,8 @@ namespace Assets.Scripts.Helpers.GridSystem
         private T[,] _gridElements;
 
         /// <summary>
-        /// Setting a cell also stamps the stored element with its coordinates, so a null value or a
-        /// value-type T without a settable index fails here.
+        /// Setting a cell also stamps the stored element with its coordinates; a null value leaves
+        /// the cell empty.
         /// </summary>
         public T this[int x, int y]
         {
@@ -23,7 +23,7 @@ namespace Assets.Scripts.Helpers.GridSystem
             set
             {
                 _gridElements[x, y] = value;
-                value.GridIndex = new Vector2Int(x, y);
+                if (value != null) value.GridIndex = new Vector2Int(x, y);
             }
         }
 
@@ -219,7 +219,7 @@ namespace Assets.Scripts.Helpers.GridSystem
                 var spaceCount = 0;
                 for (var y = 0; y <= closedRow; y++)
                 {
-                    if (!this[x, y].Enabled)
+                    if (this[x, y] == null || !this[x, y].Enabled)
                         spaceCount++;
                 }
 

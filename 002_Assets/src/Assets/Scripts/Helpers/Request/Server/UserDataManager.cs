@@ -754,9 +754,7 @@ namespace Assets.Scripts.Helpers.Request.Server
     public void SetFacebookUserId(string facebookUserId)
     {
       Debug.Log("SetFacebookUserId ====>>");
-      // This checks PlayerPrefs while the write below goes through ObscuredPrefs, so the key
-      // stored here may not be the one tested.
-      if (PlayerPrefs.HasKey("NaN"))
+      if (ObscuredPrefs.HasKey("NaN"))
       {
         if (ObscuredPrefs.GetString("NaN") != facebookUserId)
         {

@@ -15,7 +15,7 @@ namespace Assets.Scripts.Game.Models.Levels.Types
 			if (PostRound) return LevelInteractionResult.None;
 			if (Paused) return LevelInteractionResult.None;
 			// Finds the top faller block in the clicked column, or null when none is there.
-			var highest = Faller.Blocks.Aggregate((a, b) => b == null || b.Coordinate.x != loc.x ? a : (a == null ? b : (a.Coordinate.y > b.Coordinate.y ? a : b)));
+			var highest = Faller.Blocks.Aggregate((BlockData) null, (a, b) => b == null || b.Coordinate.x != loc.x ? a : (a == null ? b : (a.Coordinate.y > b.Coordinate.y ? a : b)));
 			if (highest != null)
 			{
 				// A click above the faller adds a Topping block straight on top of that column,

@@ -223,8 +223,8 @@ namespace Assets.Scripts.Game.Views.UI.GameUI
             // score.
             ScoreText.text = _gameData.GameMode.Value == GameMode.Speed ? _gameData.LevelNo.Value.ToString("n0", CultureInfo.InvariantCulture) : _gameData.ClassicScore.Value.ToString("n0", CultureInfo.InvariantCulture);
             StarCountText.text = _gameData.StarCount.Value.ToString("n0", CultureInfo.InvariantCulture);
-            // The best score always comes from the Medium entry, whatever the current difficulty.
-            HighScoreText.text = _gameData.ClassicHighScores[Difficulty.Medium].ToString("n0", CultureInfo.InvariantCulture);
+            // The best score of the current difficulty, the one the record check compares with.
+            HighScoreText.text = _gameData.ClassicHighScores[_gameData.Difficulty].ToString("n0", CultureInfo.InvariantCulture);
             // Badge values of zero or below fall back to badge 1.
             Badge.sprite = _badgeViewData.GetBadgeSprite(_gameData.Badge <= 0 ? 1 : _gameData.Badge);
 

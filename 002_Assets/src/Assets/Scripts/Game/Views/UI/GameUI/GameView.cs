@@ -109,6 +109,7 @@ namespace Assets.Scripts.Game.Views.UI.GameUI
             switch (_gameData.GameMode.Value)
             {
                 case GameMode.Classic:
+                case GameMode.LoadLast:
                     // No invariant culture is passed here, so the thousands separator follows the
                     // device locale.
                     HighScoreText.text = _gameData.PreviousHighScore.Value.ToString("n0");

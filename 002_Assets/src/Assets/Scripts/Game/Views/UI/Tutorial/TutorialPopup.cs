@@ -19,7 +19,7 @@ namespace Assets.Scripts.Game.Views.UI.Tutorial
 		/// <summary>
 		/// The button label Text is looked up lazily and cached after the first access.
 		/// </summary>
-		private Text ButtonText => _buttonText ?? (_buttonText = _button.GetComponentInChildren<Text>());
+		private Text ButtonText => _buttonText ?? (_buttonText = _button.GetComponentInChildren<Text>(true));
 	    private RectTransform RectTransform => (RectTransform) transform;
 
 		private event Action NextButtonAction;
