@@ -348,6 +348,19 @@ namespace Tests
         }
 
         [Fact]
+        public void An_offline_login_from_the_menu_ends_its_failed_server_link_with_the_user_data_not_loaded()
+        {
+            var session = Play.StartAtMainMenu();
+            Assert.True(session.RunUntil(() => Users.IsUserLoggedIn(), 5f));
+            bool? loaded = null;
+            Users.UserDataLoaded += ok => loaded = ok;
+            Assert.Null(Program.Execute(session, "network off"));
+            Assert.Null(session.Click("FacebookLoginButton"));
+            Assert.True(session.RunUntil(() => loaded == false, 5f));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void A_logged_in_player_renames_with_3_to_11_characters_and_other_lengths_are_refused()
         {
             var log = ServerLog();

@@ -99,6 +99,10 @@ namespace Tests
             Assert.Equal(new Vector2Int(1, 0), grid[1, 0].GridIndex);
             Assert.Null(grid[1, 1]);
 
+            // A cell's centre sits half a cell above its bottom, whatever the cell's height.
+            grid.SizePerElement = new Vector2(1, 2);
+            Assert.Equal(new Vector2(-1, 3), grid.GetIndexLocation(new Vector2Int(0, 1)));
+
             var islands = GameGrid<Block>.SplitIslands(new List<Vector2Int>
                 { new Vector2Int(0, 2), new Vector2Int(0, 0), new Vector2Int(0, 1), new Vector2Int(2, 0) });
             Assert.Equal(2, islands.Count);

@@ -141,7 +141,7 @@ public class AdManager
 		}
 
 		/// <summary>
-		/// Destroy disposes the wrapper's disposables, which cancels any pending banner retry
+		/// Destroy clears the wrapper's disposables, which cancels any pending banner retry
 		/// timer.
 		/// </summary>
 		public void HideBanner()

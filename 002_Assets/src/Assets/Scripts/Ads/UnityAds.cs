@@ -423,10 +423,11 @@ namespace Assets.Scripts.Ads
 
 		public void Destroy()
 		{
-			// Null where the ad service is unsupported (Init returned early).
+			// Null where the ad service is unsupported (Init returned early). Cleared, not disposed,
+			// so a banner shown again can still schedule its retries.
 			if (_disposable != null)
 			{
-				_disposable.Dispose();
+				_disposable.Clear();
 			}
 		}
 

@@ -560,6 +560,8 @@ namespace Assets.Scripts.Notification
         
         private void RegisterNotificationEvents()
         {
+            // User data can load more than once; the observers are attached only once.
+            UnregisterNotificationEvents();
             OneSignal.permissionObserver += OnPermissionObserver;
             OneSignal.subscriptionObserver += OnSubscriptionObserver;
         }

@@ -123,7 +123,7 @@ namespace Assets.Scripts.Social
             // A failed download is skipped here, and that id stays uncached so a later request can
             // try again.
             Texture2D avatarTexture = avatarRequest.texture;
-            if (avatarTexture != null)
+            if (string.IsNullOrEmpty(avatarRequest.error) && avatarTexture != null)
             {
                 // The sprite uses the whole texture with a centred pivot at 100 pixels per unit. A
                 // 250x250 image comes out 2.5 units wide.
@@ -150,7 +150,7 @@ namespace Assets.Scripts.Social
             yield return avatarRequest;
 
             Texture2D avatarTexture = avatarRequest.texture;
-            if (avatarTexture != null)
+            if (string.IsNullOrEmpty(avatarRequest.error) && avatarTexture != null)
             {
                 Sprite avatarSprite = Sprite.Create(avatarTexture,
                 new Rect(0, 0, avatarTexture.width, avatarTexture.height),

@@ -60,7 +60,7 @@ namespace Assets.Scripts.Helpers.GridSystem
         public Vector2 GetIndexLocation(Vector2Int index, bool worldLocation = false)
         {
             var localPos = new Vector2((-(Dimensions.x - 1)/2f + index.x)*SizePerElement.x,
-                ((SizePerElement.y)/2f + index.y)*SizePerElement.y);
+                (0.5f + index.y)*SizePerElement.y);
 
             return worldLocation ? (Vector2) transform.TransformPoint(localPos) : localPos;
         }

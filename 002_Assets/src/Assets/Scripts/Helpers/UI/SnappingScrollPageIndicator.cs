@@ -39,6 +39,11 @@ namespace Assets.Scripts.Helpers.UI
             }).AddTo(gameObject);
         }
 
+        private void OnDestroy()
+        {
+            SnappingScroll.PositionChanged -= RefreshSequence;
+        }
+
         private void RefreshSequence(int index)
         {
             _sequence.Kill();

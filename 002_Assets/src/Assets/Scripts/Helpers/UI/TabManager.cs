@@ -17,7 +17,7 @@ namespace Assets.Scripts.Helpers.UI
         private Tab _tabPrefab;
         private IList<Tab> _tabs;
 
-        public int ActiveTab { get; private set; }
+        public int ActiveTab { get; private set; } = -1;
 
         private void Start()
         {
@@ -27,8 +27,7 @@ namespace Assets.Scripts.Helpers.UI
 
         private void Update()
         {
-            // ActiveTab is never set below 0 in shown code, so with no tabs this still indexes an
-            // empty list.
+            // ActiveTab stays -1 until a tab exists, so with no tabs nothing is indexed.
             if (ActiveTab >= 0)
             {
                 var activeTab = (RectTransform)_tabs[ActiveTab].transform;

@@ -144,9 +144,10 @@ namespace Assets.Scripts.Game.Models.Ads
             Hide();
 
             // Only kills the block if it still carries the ad extension; FireAd normally resets it
-            // first.
+            // first. The timeout ends either way, so it cannot end a later ad.
             if (!(CurrentBlock.BlockExtension is AdBlockExtension))
             {
+                _adTimeoutDisposable.SafeDispose();
                 return;
             }
 

@@ -475,7 +475,7 @@ namespace Assets.Scripts.Game.Views.Blocks {
             // Hides only if the wipe is still current, but always restores rotation and flip,
             // since the transform is shared with later animations.
             entry.Complete += e => {
-                if (e == entry) {
+                if (_skeletonAnimation.AnimationState.GetCurrent(0) == e) {
                     _skeletonAnimation.gameObject.SetActive(false);
                 }
                 _skeletonAnimation.transform.ResetZRotationAndFlip();

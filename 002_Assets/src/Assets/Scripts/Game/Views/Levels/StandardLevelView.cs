@@ -93,6 +93,7 @@ namespace Assets.Scripts.Game.Views.Levels
                     {
                         rowSpineParticlePlayer.PlayRowDestructionAnimation(() =>
                         {
+                            _spawnedParticles.Remove(rowSpineParticlePlayer);
                             _poolManager.Recycle(rowSpineParticlePlayer.gameObject);
                         });
                     }));
@@ -240,7 +241,7 @@ namespace Assets.Scripts.Game.Views.Levels
             // after a newer text started does not hide it.
             entry.Complete += e =>
             {
-                if (ReferenceEquals(e, entry))
+                if (RowWipeTextAnimator.AnimationState.GetCurrent(0) == e)
                 {
                     RowWipeTextAnimator.gameObject.SetActive(false);
                 }

@@ -598,7 +598,7 @@ namespace Assets.Scripts.Helpers.Request.Server
       else
       {
         CreaLogManager.Instance.Log(CreaLogManager.LogLevels.Error,
-          $"OnRegisterUserWithFacebookRequestFinished Error> {response.DataAsText}", "UserDataManager.cs");
+          $"OnRegisterUserWithFacebookRequestFinished Error> {(response == null ? "response null" : response.DataAsText)}", "UserDataManager.cs");
         LoadCompleted(false);
       }
     }
@@ -826,7 +826,7 @@ namespace Assets.Scripts.Helpers.Request.Server
       }
       else
       {
-        Debug.LogWarning("Username not changed. Error" + response.DataAsText);
+        Debug.LogWarning("Username not changed. Error" + (response == null ? "response null" : response.DataAsText));
       }
     }
 

@@ -107,6 +107,7 @@ namespace Assets.Scripts.Game.Views.UI.GameUI
 
             _fillTween.Kill();
             _adTimeoutDisposable.SafeDispose();
+            _adRewardedDisposable.SafeDispose();
         }
 
         private bool _isButtonPressed = false;
@@ -120,6 +121,7 @@ namespace Assets.Scripts.Game.Views.UI.GameUI
             _analyticsController.WatchAndContinuePopup();
 
             // A reward from the message broker also sets the reward flag.
+            _adRewardedDisposable.SafeDispose();
             _adRewardedDisposable = MessageBroker.Default.Receive<AdRewarded>().Subscribe((_) =>
             {
                 Debug.Log("============> Message Broker TRUE");

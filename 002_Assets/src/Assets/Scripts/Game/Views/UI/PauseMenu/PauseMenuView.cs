@@ -63,9 +63,10 @@ namespace Assets.Scripts.Game.Views.UI.PauseMenu
 
         private void OnDestroy()
         {
-            // Restores audio if the popup is destroyed while still open, since Hide would never
-            // run.
+            // Restores audio and drops the purchase handler if the popup is destroyed while still
+            // open, since Hide would never run.
             _audioFadeManager.FadeIn(this);
+            PurchaseManager.PurchaseCompletedEvent -= OnPaymentSuccess;
         }
 
         public override void Show()
