@@ -142,6 +142,8 @@ namespace Assets.Scripts.Social
                     this._facebookUsersAvatars[userId] = avatarSprite;
                 }
             }
+
+            avatarRequest.Dispose();
         }
 
         private IEnumerator DownloadFriendsAvatar(string userId, string avatarUrl)
@@ -166,6 +168,8 @@ namespace Assets.Scripts.Social
                     this._facebookUsersAvatars[userId] = avatarSprite;
                 }
             }
+
+            avatarRequest.Dispose();
         }
     }
 }

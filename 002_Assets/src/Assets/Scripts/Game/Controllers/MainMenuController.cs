@@ -356,6 +356,7 @@ namespace Assets.Scripts.Game.Controllers
             _socialController.OnFacebookLoginFailed -= OnFacebookLoginFailed;
             _socialController.LoggedInCompleted -= SocialControllerOnLoggedInCompleted;
             _userDataManager.UserDataLoaded -= OnUserDataLoadedEvent;
+            _userDataManager.LocalUserDataLoaded -= OnLocalUserDataLoaded;
         }
     }
 }

@@ -503,8 +503,8 @@ namespace Assets.Scripts.Game.Views.Blocks {
             var hardBlockExtension = blockExtension as HardBlockExtension;
             _textMesh.gameObject.SetActive(hardBlockExtension != null);
             if (hardBlockExtension != null) {
-                // The subscription is not stored, so it stays active for the extension's lifetime.
-                hardBlockExtension.Durability.Subscribe(RefreshDurability);
+                // The subscription ends with this view.
+                hardBlockExtension.Durability.Subscribe(RefreshDurability).AddTo(gameObject);
                 RefreshDurability(hardBlockExtension.Durability.Value);
             }
             

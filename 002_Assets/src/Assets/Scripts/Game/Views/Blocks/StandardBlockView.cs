@@ -121,8 +121,8 @@ namespace Assets.Scripts.Game.Views.Blocks
             if (blockExtension is HardBlockExtension hbe)
             {
                 // Each durability change recolours the block by replaying TypeChanged with the
-                // current type.
-                hbe.Durability.Subscribe(dur => TypeChanged(Block.Type, Block.Type));
+                // current type, until this view is destroyed.
+                hbe.Durability.Subscribe(dur => TypeChanged(Block.Type, Block.Type)).AddTo(gameObject);
             }
         }
     }

@@ -564,9 +564,8 @@ namespace Assets.Scripts.Helpers.Request.Server
       }
       else
       {
-        // Without a connection the callback still reports true, so callers go on as if the login
-        // had succeeded.
-        callback.SafeInvoke(true);
+        // Without a connection nothing is tried, and the callback reports false.
+        callback.SafeInvoke(false);
       }
     }
 
